@@ -1,0 +1,35 @@
+using UnityEngine;
+
+/// <summary>
+/// Trigger that reports every Creature touching it, on entry and on every physics tick it stays, so
+/// the receiver must rate limit damage itself.
+/// </summary>
+public class DamageArea : MonoBehaviour
+{
+	
+    public Creature parent;
+
+	private void OnTriggerEnter (Collider other)
+    { 
+        var item = other.gameObject.GetComponent<Creature>();
+        
+        if (item != null)
+        {
+ 
+            Debug.Log ("DamageArea hit " + item.gameObject.name);
+            item.OnDamageArea(this);
+        }
+	}
+    
+	
+    private void OnTriggerStay (Collider other)
+    { 
+        var item = other.gameObject.GetComponent<Creature>();
+        
+        if (item != null)
+        {
+                Debug.Log ("DamageArea hit " + item.gameObject.name);
+            item.OnDamageArea(this);
+        }
+    }
+}

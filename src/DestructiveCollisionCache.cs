@@ -1,0 +1,50 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+/// <summary>
+/// Child trigger of a Destructive; either breaks walls on contact or tracks nearby walls for a
+/// later Explode.
+/// </summary>
+public class DestructiveCollisionCache : MonoBehaviour {
+    public Destructive parent;
+    public List<DestructibleWall> CurrentCloseDestructibles;
+
+    void Start () {
+        this.CurrentCloseDestructibles = new List<DestructibleWall>();
+    }
+
+    private void OnTriggerEnter (Collider other) {
+        SpikeBall spikeBall = other.gameObject.GetComponent<SpikeBall>();
+        // Compares against the parent so a spike ball does not report hitting itself.
+        if (spikeBall != null && spikeBall != this.parent) {
+            this.parent.HitSpikeBall(spikeBall);
+        }
+
+        if (this.parent.destructionMode == DestructionMode.oncollision) {
+            DestructibleWall p = other.GetComponent<DestructibleWall>();
+            if (p != null && p.destroyed == false) {
+                if (p.RequiredDestruction == DestructionType.None || p.RequiredDestruction == this.parent.destructionType) {
+                    p.Explode(false);
+                    this.parent.SendMessage("OnSmallImpact", SendMessageOptions.DontRequireReceiver);
+                    this.parent.SendMessage("OnDestroyDestructibleTile", SendMessageOptions.DontRequireReceiver);
+                }
+            }
+        } else if (this.parent.destructionMode == DestructionMode.onfunction) {
+            DestructibleWall p = other.GetComponent<DestructibleWall>();
+            if (p != null && p.destroyed == false) {
+                // Only intact walls are added; a wall destroyed while inside is never removed on
+                // exit, and Explode skips the destroyed flag check.
+                this.CurrentCloseDestructibles.Add(p);
+            }
+        }
+    }
+
+    private void OnTriggerExit (Collider other) {
+        if (this.parent.destructionMode == DestructionMode.onfunction) {
+            DestructibleWall p = other.GetComponent<DestructibleWall>();
+            if (p != null && p.destroyed == false) {
+                this.CurrentCloseDestructibles.Remove(p);
+            }
+        }
+    }
+}

@@ -1,0 +1,90 @@
+using UnityEngine;
+
+/// <summary>
+/// Rotates this object around Z toward the first player that enters a sphere sensor of the given
+/// radius, easing back to 0 when there is none.
+/// </summary>
+public class HeadTracker : MonoBehaviour
+{
+    public float radius;
+    public float trackSpeed;
+    public bool clampAngle;
+    public float maxAngle;
+    public float minAngle;
+
+    private OccupationSensor FollowRadius;
+
+    private Creature followTarget;
+
+    private Vector3 wantedDirection;
+	
+    void Start ()
+    {
+        var item = new GameObject();
+        item.name = "FollowRadiusSensor";
+        // Layer 2 keeps the sensor sphere out of raycasts, so it cannot block shots or ledge
+        // checks.
+        item.layer = 2; // IgnoreRaycast
+        item.transform.parent = transform;
+        item.transform.localPosition = new Vector3(0, 0, 0);
+        FollowRadius = item.AddComponent<OccupationSensor>();
+        var collider = item.AddComponent<SphereCollider>();
+        collider.isTrigger = true;
+        collider.radius = radius;
+        
+        FollowRadius.OnNewOccupant += HandleFollowRadiusOnNewOccupant;
+    }
+
+    void HandleFollowRadiusOnNewOccupant (Creature creature)
+    {       
+        // Locks onto the first player only, and keeps that target until it leaves the sensor.
+        if (followTarget == null && creature.creatureFaction == CreatureFaction.PLAYER)
+        {
+            followTarget = creature;
+        }
+    }
+	
+	void Update ()
+    {
+        var tempRot = transform.eulerAngles;
+
+        if (followTarget == null)
+        {
+            tempRot.z = Mathf.LerpAngle(tempRot.z, 0, .05f);
+            transform.eulerAngles = tempRot;
+        }else
+        {
+            if (FollowRadius.Occupants.Contains(followTarget))
+            {
+
+                wantedDirection = followTarget.transform.position - transform.position;
+                wantedDirection.Normalize();
+
+                float angle = Vector3.Angle(Vector3.up, wantedDirection);
+
+                // Vector3.Angle has no sign, so a target to the right gets a negative angle, which
+                // means a clockwise Z rotation.
+                if (wantedDirection.x > 0)
+                    angle = angle * -1;
+
+                var travel = Mathf.LerpAngle(tempRot.z, angle, trackSpeed);
+
+                tempRot.z = travel;
+              
+          
+                    // The clamp works on raw euler values, so the limits must be in the same range
+                    // eulerAngles gives back.
+                    if (clampAngle)
+                        tempRot.z = Mathf.Clamp(travel, minAngle, maxAngle);
+
+                
+                transform.eulerAngles = tempRot;
+
+
+            }else
+            {
+                followTarget = null;
+            }
+        }
+	}
+}

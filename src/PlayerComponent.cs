@@ -1,0 +1,98 @@
+using UnityEngine;
+
+public class PlayerComponent : MonoBehaviour {
+
+	// ATTRIBUTES
+	int currentHammer;
+	public Hammer CurrentHammer;
+	public Grenade GrenadePrefab;
+	public Grenade SuperGrenadePrefab;
+	public AnimationClip hammerSwing;
+	public AnimationClip hammerCharge;
+	
+	// PRIVATE ATTRIBUTES
+	bool lockLeft;
+	bool lockRight;
+	
+	// PUBLIC PROPERTIES
+	public int CurrentHammerIndex { get { return currentHammer; } }
+	
+	
+	// UNITY
+
+	void Update ()
+	{
+		// Weapon switching is blocked while Fire1 is held, so a charge keeps its hammer.
+		if (!Input.GetButton("Fire1"))
+		{
+			if (Input.GetButtonDown("SelectWeaponLeft") && !lockLeft)
+			{
+				SelectHammer(-1);
+				lockLeft = true;
+			}
+			if (Input.GetButtonDown("SelectWeaponRight") && !lockRight)
+			{
+				SelectHammer(1);
+				lockRight = true;
+			}
+
+		}
+
+		if (!Input.GetButtonDown("SelectWeaponLeft"))
+		{
+			lockLeft = false;
+		}
+		if (!Input.GetButtonDown("SelectWeaponRight"))
+		{
+			lockRight = false;
+		}
+			
+	}
+		
+	public void SelectLowestHammer()
+	{
+		// Starts at -1 so the +1 step lands on index 0, the first unlocked hammer.
+		currentHammer = -1;
+		SelectHammer(1);
+	}
+	
+	public void SelectHammer(int direction)
+	{
+		if (!CoreSystems.PlayerData.HasAtLeastOneHammer)
+		{
+			return;
+		}
+		
+		currentHammer += direction;
+		if (currentHammer < 0)
+		{
+			currentHammer = CoreSystems.PlayerData.HammerInventory.Length-1;
+		}
+		if (currentHammer > CoreSystems.PlayerData.HammerInventory.Length - 1)
+		{
+			currentHammer = 0;
+		}
+		
+		CurrentHammer = CoreSystems.PlayerData.HammerInventory[currentHammer].Hammer;
+		
+		// Skips locked entries in the chosen direction with wraparound; loops forever if no entry
+		// is unlocked.
+		while (!CoreSystems.PlayerData.HammerInventory[currentHammer].IsUnlocked)
+		{
+			currentHammer += direction;
+			if (currentHammer < 0)
+			{
+				currentHammer = CoreSystems.PlayerData.HammerInventory.Length-1;
+			}
+			if (currentHammer > CoreSystems.PlayerData.HammerInventory.Length - 1)
+			{
+				currentHammer = 0;
+			}		
+			CurrentHammer = CoreSystems.PlayerData.HammerInventory[currentHammer].Hammer;
+		}
+		
+		// Lets HammerWeaponComponent rebuild the hammer sprite.
+		base.SendMessage("ChangedHammer");
+	}
+		
+}
