@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using CoreSystems;
 
 /// <summary>
 /// Interactive button whose on/off state is mirrored into level flags; switch, toggle and both slot
@@ -46,7 +45,7 @@ public class Button : Mechanic {
             ButtonConfig.ButtonType == ButtonType.SlotBattery ||
             ButtonConfig.ButtonType == ButtonType.SlotPowerCrystal ||
             ButtonConfig.ButtonType == ButtonType.Toggle) {
-            state = GameDataUtil.getFlagState(ButtonConfig.Key);
+            state = CoreSystems.GameDataUtil.getFlagState(ButtonConfig.Key);
         }
 
         // Slot types get a trigger volume raised above the tile so the player can deliver a
@@ -85,8 +84,8 @@ public class Button : Mechanic {
     void HandleSensorOnNewOccupant (Creature creature)
     {
         if(creature.creatureFaction == Faction.PLAYER
-            && state == false && GameDataUtil.IsCarryingFetchItem() == true) {
-            PowerupConfiguration p = GameDataUtil.CarriedFetchItem();
+            && state == false && CoreSystems.GameDataUtil.IsCarryingFetchItem() == true) {
+            PowerupConfiguration p = CoreSystems.GameDataUtil.CarriedFetchItem();
             if(ButtonConfig.ButtonType == ButtonType.SlotBattery && p.PowerupType == PowerupType.battery) {
                 GameObject.Instantiate(this.batteryActivationEffectPrefab, transform.position + new Vector3(0, 0, -5), Quaternion.identity);
                 triggerByFetchItem();
@@ -103,11 +102,11 @@ public class Button : Mechanic {
     /// </summary>
     void triggerByFetchItem() {
         state = true;
-        SoundManager.PlaySoundEffect(toggleOnSound, transform.position);
+        CoreSystems.SoundManager.PlaySoundEffect(toggleOnSound, transform.position);
         setConnectedFlags();
         UpdateVisualState();
-        GameDataUtil.ClearCarriedFetchItem();
-        GameMaster.RemoveFetchItemFromPlayer();
+        CoreSystems.GameDataUtil.ClearCarriedFetchItem();
+        CoreSystems.GameMaster.RemoveFetchItemFromPlayer();
     }
 
     /// <summary>
@@ -151,7 +150,7 @@ public class Button : Mechanic {
             targetSpriteName = ButtonConfig.ButtonType.ToString().ToLower() + visualState.ToString();
         }
 
-        if (ButtonConfig.RequireElement != Element.NONE) {
+        if (ButtonConfig.RequireElement != Element.none) {
             targetSpriteName += ButtonConfig.RequireElement.ToString();
         }
 
@@ -175,22 +174,22 @@ public class Button : Mechanic {
     /// </summary>
     public void Toggle(Element activatorElement) {
         // 1. allow toggle interval
-        if(Time.realtimeSinceStartup > lastToggle + Constants.BUTTON_TOGGLE_LOCK_TIME) {
+        if(Time.realtimeSinceStartup > lastToggle + CoreSystems.Constants.BUTTON_TOGGLE_LOCK_TIME) {
             lastToggle = Time.realtimeSinceStartup;
         } else {
             return;
         }
         // 2. is button temporarily jammed?
         if (timeLock) {
-            SoundManager.PlaySoundEffect(denySound, transform.position);
+            CoreSystems.SoundManager.PlaySoundEffect(denySound, transform.position);
             if(DenyEffectPrefab != null) {
                 Instantiate(DenyEffectPrefab, currSpr.transform.position, Quaternion.identity);
             }
             return;
         }
         // 3. is activator correct element?
-        if (ButtonConfig.RequireElement != Element.NONE && activatorElement != ButtonConfig.RequireElement) {
-            SoundManager.PlaySoundEffect(denySound, transform.position);
+        if (ButtonConfig.RequireElement != Element.none && activatorElement != ButtonConfig.RequireElement) {
+            CoreSystems.SoundManager.PlaySoundEffect(denySound, transform.position);
             if(DenyEffectPrefab != null) {
                 Instantiate(DenyEffectPrefab, currSpr.transform.position, Quaternion.identity);
             }
@@ -202,10 +201,10 @@ public class Button : Mechanic {
             // 4.a. toggle button
             if (state) {
                 state = false;
-                SoundManager.PlaySoundEffect(toggleOffSound, transform.position);
+                CoreSystems.SoundManager.PlaySoundEffect(toggleOffSound, transform.position);
             } else {
                 state = true;
-                SoundManager.PlaySoundEffect(toggleOnSound, transform.position);
+                CoreSystems.SoundManager.PlaySoundEffect(toggleOnSound, transform.position);
                 if(ActivationEffectPrefab != null) {
                     Instantiate(ActivationEffectPrefab, currSpr.transform.position, Quaternion.identity);
                 }
@@ -215,13 +214,13 @@ public class Button : Mechanic {
             // 4.b. switch button
             if (!state) {
                 state = true;
-                SoundManager.PlaySoundEffect(toggleOnSound, transform.position);
+                CoreSystems.SoundManager.PlaySoundEffect(toggleOnSound, transform.position);
                 if(ActivationEffectPrefab != null) {
                     Instantiate(ActivationEffectPrefab, currSpr.transform.position, Quaternion.identity);
                 }
                 setConnectedFlags();
             } else {
-                SoundManager.PlaySoundEffect(denySound, transform.position);
+                CoreSystems.SoundManager.PlaySoundEffect(denySound, transform.position);
                 if(DenyEffectPrefab != null) {
                     Instantiate(DenyEffectPrefab, currSpr.transform.position, Quaternion.identity);
                 }
@@ -243,7 +242,7 @@ public class Button : Mechanic {
     /// whole time.
     /// </summary>
     IEnumerator TimedButton() {
-        SoundManager.PlaySoundEffect(toggleOnSound, transform.position);
+        CoreSystems.SoundManager.PlaySoundEffect(toggleOnSound, transform.position);
         state = true;
         timeLock = true;
         lastToggleTimeLock = Time.realtimeSinceStartup;
@@ -251,7 +250,7 @@ public class Button : Mechanic {
         UpdateVisualState();
 
         yield return new WaitForSeconds(ButtonConfig.TimeInSeconds);
-        SoundManager.PlaySoundEffect(toggleOffSound, transform.position);
+        CoreSystems.SoundManager.PlaySoundEffect(toggleOffSound, transform.position);
         state = false;
         timeLock = false;
         setConnectedFlags();
@@ -263,10 +262,10 @@ public class Button : Mechanic {
     /// </summary>
     void setConnectedFlags () {
         foreach (string key in ButtonConfig.ConnectedKeys) {
-            GameMaster.FlagChanged(key, state);
+            CoreSystems.GameMaster.FlagChanged(key, state);
         }
 
-        GameMaster.FlagChanged(ButtonConfig.Key, state);
+        CoreSystems.GameMaster.FlagChanged(ButtonConfig.Key, state);
     }
 
 }

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using CoreSystems;
 
 /// <summary>
 /// One tile to clear; the layer indices are left at 0 by this constructor.
@@ -252,7 +251,7 @@ public class DestructibleWall : Mechanic
         if (CornerType == BodyCorner.Root) {
             // conf is only replaced when a key matches; otherwise the inspector value stays and is
             // used below.
-            foreach (DestructibleWallConfiguration d in GameMaster.CurrentArea.Mechanics.destructibleWalls) {
+            foreach (DestructibleWallConfiguration d in CoreSystems.GameMaster.CurrentArea.Mechanics.destructibleWalls) {
                 if (d.Key == key) {
                     conf = d;
                     break;
@@ -264,13 +263,13 @@ public class DestructibleWall : Mechanic
         if ((CornerType == BodyCorner.Root && conf.persistenceMode == PersistenceMode.Persistent) ||
             (CornerType == BodyCorner.None && persistenceMode == PersistenceMode.Persistent)) {
             // Non-persistent walls always start intact on load.
-            destroyed = GameDataUtil.getFlagState(key);
+            destroyed = CoreSystems.GameDataUtil.getFlagState(key);
         }
 
         if (CornerType == BodyCorner.None) {
             boxCollider = this.gameObject.AddComponent<BoxCollider>();
             boxCollider.isTrigger = false;
-            boxCollider.size = new Vector3(Constants.TILE_SIZE, Constants.TILE_SIZE, Constants.TILE_SIZE);
+            boxCollider.size = new Vector3(CoreSystems.Constants.TILE_SIZE, CoreSystems.Constants.TILE_SIZE, CoreSystems.Constants.TILE_SIZE);
         } else if (CornerType == BodyCorner.Root) {
             calculateSize(conf.topLeft.transform.position, conf.topRight.transform.position, conf.bottomRight.transform.position);
             boxCollider = this.gameObject.AddComponent<BoxCollider>();
@@ -284,7 +283,7 @@ public class DestructibleWall : Mechanic
         if (destroyed) {
             Explode(true);
         } else {
-            GameMaster.CurrentArea.AddDestructibleWall(this);
+            CoreSystems.GameMaster.CurrentArea.AddDestructibleWall(this);
         }
     }
 
@@ -296,7 +295,7 @@ public class DestructibleWall : Mechanic
         boxCollider.isTrigger = true;
         destroyed = true;
 
-        GameMaster.CurrentArea.RemoveDestructibleWall(this);
+        CoreSystems.GameMaster.CurrentArea.RemoveDestructibleWall(this);
 
         // SAVE STATUS
         if ((CornerType == BodyCorner.Root && conf.persistenceMode == PersistenceMode.Persistent) ||
@@ -304,14 +303,14 @@ public class DestructibleWall : Mechanic
             string sceneName = CoreSystems.GameMaster.CurrentArea.SceneName;
             string key = generateKey(sceneName);
 
-            GameDataUtil.setFlagState(key, destroyed);
+            CoreSystems.GameDataUtil.setFlagState(key, destroyed);
         }
 
         // A single-tile wall clears its tiles at once and destroys its object; a Root keeps its
         // object as a non-blocking trigger.
         if (CornerType == BodyCorner.None) {
             DestructTilesBean bean = new DestructTilesBean(clearMode, Position2dTile());
-            GameMaster.DestroyTiles(bean);
+            CoreSystems.GameMaster.DestroyTiles(bean);
             if (!noEffects && DestructionEffectPrefab != null) {
                 foreach (DestructedTileData d in bean.tiles) {
                     Instantiate(DestructionEffectPrefab, d.tilePosition.getWorldPosition(-1f), Quaternion.identity);
@@ -355,7 +354,7 @@ public class DestructibleWall : Mechanic
     public IEnumerator DelayedDestruction (DestructTilesBean destructBean) {
         yield return new WaitForSeconds(conf.destructionDelay);
 
-        GameMaster.DestroyTiles(destructBean);
+        CoreSystems.GameMaster.DestroyTiles(destructBean);
     }
 
     private IEnumerator delayedEffect (Vector3 position) {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using CoreSystems;
 
 /// <summary>
 /// Base for anything that can break destructible walls, either on contact or when Explode is

@@ -1,5 +1,4 @@
 using UnityEngine;
-using CoreSystems;
 
 /// <summary>
 /// One line of dialogue: who speaks, their icon and the text.

@@ -1,4 +1,3 @@
-using CoreSystems;
 using UnityEngine;
 using System.Collections;
 
@@ -71,7 +70,7 @@ public class Door : Mechanic {
                 ob = (GameObject)Instantiate(child);
             }
             ob.transform.parent = this.gameObject.transform;
-            ob.transform.localPosition = -1 * i * Constants.TILE_SIZE * dir;
+            ob.transform.localPosition = -1 * i * CoreSystems.Constants.TILE_SIZE * dir;
                  
             if (DoorConf.Orientation == Orientation.left) {
                 ob.transform.eulerAngles = new Vector3(0, 0, 90 + 180);
@@ -87,16 +86,16 @@ public class Door : Mechanic {
         startPos = this.transform.position;
         // With Length 3 facing right and TILE_SIZE 16, the closed position is 48 units to the
         // right of the open one.
-        endPos = startPos + new Vector3(dir.x * Constants.TILE_SIZE * DoorConf.Length, dir.y * Constants.TILE_SIZE * DoorConf.Length, 0);
+        endPos = startPos + new Vector3(dir.x * CoreSystems.Constants.TILE_SIZE * DoorConf.Length, dir.y * CoreSystems.Constants.TILE_SIZE * DoorConf.Length, 0);
         boxCollider = this.gameObject.AddComponent<BoxCollider>();
-        boxCollider.size = new Vector3(Mathf.Max(1, Mathf.Abs(dir.x * DoorConf.Length)) * Constants.TILE_SIZE, Mathf.Max(1, Mathf.Abs(dir.y * DoorConf.Length)) * Constants.TILE_SIZE, Constants.TILE_SIZE);
+        boxCollider.size = new Vector3(Mathf.Max(1, Mathf.Abs(dir.x * DoorConf.Length)) * CoreSystems.Constants.TILE_SIZE, Mathf.Max(1, Mathf.Abs(dir.y * DoorConf.Length)) * CoreSystems.Constants.TILE_SIZE, CoreSystems.Constants.TILE_SIZE);
         // Centers the box over the tiles behind the origin, e.g. Length 3, right, TILE_SIZE 16: x
         // = -24 + 8 = -16.
-        boxCollider.center = new Vector3(dir.x * DoorConf.Length * Constants.TILE_SIZE / -2 + (dir.x * (Constants.TILE_SIZE / 2)), dir.y * DoorConf.Length * Constants.TILE_SIZE / -2 + (dir.y * (Constants.TILE_SIZE / 2)), 0);
+        boxCollider.center = new Vector3(dir.x * DoorConf.Length * CoreSystems.Constants.TILE_SIZE / -2 + (dir.x * (CoreSystems.Constants.TILE_SIZE / 2)), dir.y * DoorConf.Length * CoreSystems.Constants.TILE_SIZE / -2 + (dir.y * (CoreSystems.Constants.TILE_SIZE / 2)), 0);
         // Polarity is overwritten from IsOpen here, so a door configured open inverts its flag.
         DoorConf.Polarity = DoorConf.IsOpen;
         // Position is applied instantly at start so a loaded door does not animate into place.
-        isOpen = convert(GameDataUtil.getFlagState(DoorConf.Key));
+        isOpen = convert(CoreSystems.GameDataUtil.getFlagState(DoorConf.Key));
        
         moveDoorInstant();
     }

@@ -23,7 +23,7 @@ public class ExitArea : MonoBehaviour {
         
 
 		Creature creature = other.gameObject.GetComponent<Creature>();
-		if(creature != null && creature.creatureFaction == Faction.Player) {
+		if(creature != null && creature.creatureFaction == Faction.PLAYER) {
             foreach (ExitAreaConfiguration exitAreaConfiguration in CoreSystems.GameMaster.CurrentArea.ExitPoints) {
                 // Every configuration with a matching index is checked. Once the lock is set,
                 // later matches only log.

@@ -1,5 +1,4 @@
 using System;
-using CoreSystems;
 using UnityEngine;
 using System.Collections;
 
@@ -113,7 +112,7 @@ public class FlowerBouncer : Bouncer {
         this.HeadOpenSprite.SetActiveRecursively(false);
         creature.SetVisible(false);
         this.animation.Stop();
-        SoundManager.PlaySoundEffect(DevourSfx, transform.position);
+        CoreSystems.SoundManager.PlaySoundEffect(DevourSfx, transform.position);
         if (DissappearEffect != null) {
             GameObject g = (GameObject)Instantiate(DissappearEffect, Head.transform.position + 16 * angleDirection, Head.transform.rotation);
             g.transform.position = new Vector3(g.transform.position.x, g.transform.position.y, -1);
@@ -142,7 +141,7 @@ public class FlowerBouncer : Bouncer {
 
             if (counter > 0.65f && startAnimFlag == false) {
                 Head.animation.Play(ShotAnim.name);
-                SoundManager.PlaySoundEffect(ShakeSfx, transform.position);
+                CoreSystems.SoundManager.PlaySoundEffect(ShakeSfx, transform.position);
                 startAnimFlag = true;
             }
 
@@ -157,7 +156,7 @@ public class FlowerBouncer : Bouncer {
         HeadClosedSprite.SetActiveRecursively(false);
         HeadOpenSprite.SetActiveRecursively(true);
         creature.SetVisible(true);
-        SoundManager.PlaySoundEffect(ShotSfx, transform.position);
+        CoreSystems.SoundManager.PlaySoundEffect(ShotSfx, transform.position);
         if (ShotEffect != null) {
             Instantiate(ShotEffect, Head.transform.position + 16 * angleDirection, Head.transform.rotation);
         }

@@ -524,7 +524,7 @@ public class GameMaster : MonoBehaviour
 				{
 					if (hammerConf.IsUnlocked)
 					{
-						HammerType hammerType = playerComponent.CurrentHammer.Type;
+						PowerupType hammerType = playerComponent.CurrentHammer.Type;
 						if (hammerConf.Hammer.Type == hammerType)
 						{
 							GUILayout.Box(hammerConf.Hammer.HammerHudSelectedIcon, CoreSystems.GuiSkin.GetStyle("GuiIcon"));
@@ -678,11 +678,11 @@ public class GameMaster : MonoBehaviour
 		}
 		if (text.Contains("%7"))
 		{
-			text = text.Replace("%7", CoreSystems.PlayableCharacters[(int)PlayableCharacter.Biatu].name.ToString());
+			text = text.Replace("%7", CoreSystems.PlayableCharacters[(int)Character.CharA].name.ToString());
 		}
 		if (text.Contains("%8"))
 		{
-			text = text.Replace("%8", CoreSystems.PlayableCharacters[(int)PlayableCharacter.Voca].name.ToString());
+			text = text.Replace("%8", CoreSystems.PlayableCharacters[(int)Character.CharB].name.ToString());
 		}
 		if (text.Contains("%9"))
 		{

@@ -1,4 +1,3 @@
-using CoreSystems;
 using UnityEngine;
 
 /// <summary>

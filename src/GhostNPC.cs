@@ -1,4 +1,3 @@
-using CoreSystems;
 using UnityEngine;
 
 
@@ -16,8 +15,8 @@ public class GhostNPC : Mechanic {
     /// A ghost already met in this scene is removed on load, keyed by scene and tile position.
     /// </summary>
     void Start() {
-        string flag = generateKey(GameMaster.CurrentArea.SceneName);
-        bool flagState = GameDataUtil.getFlagState(flag);
+        string flag = generateKey(CoreSystems.GameMaster.CurrentArea.SceneName);
+        bool flagState = CoreSystems.GameDataUtil.getFlagState(flag);
         if (flagState) {
             Destroy(this.gameObject);
         }
@@ -28,11 +27,11 @@ public class GhostNPC : Mechanic {
         // Only fires once and only when no dialog trigger is attached.
         if (!this.wasTriggered && this.dialogTrigger == null) {
             wasTriggered = true;
-            string flag = generateKey(GameMaster.CurrentArea.SceneName);
+            string flag = generateKey(CoreSystems.GameMaster.CurrentArea.SceneName);
             // The flag is raised and saved before destroying, so the ghost stays gone next load.
-            GameMaster.FlagChanged(flag, true);
-            GameDataUtil.SaveGhost(flag);
-            SoundManager.PlaySoundEffect(vanishSound, transform.position);
+            CoreSystems.GameMaster.FlagChanged(flag, true);
+            CoreSystems.GameDataUtil.SaveGhost(flag);
+            CoreSystems.SoundManager.PlaySoundEffect(vanishSound, transform.position);
             Instantiate(effectPrefab, transform.position + new Vector3(0, 0, -2), Quaternion.identity);
             Destroy(this.gameObject);
             return true;

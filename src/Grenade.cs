@@ -126,7 +126,7 @@ public class Grenade : Destructive
 	{
 		if (dontTriggerOnPlayer)
 		{
-			if(creature.creatureFaction == Faction.player)
+			if(creature.creatureFaction == Faction.PLAYER)
 			{
 				return;
 			}

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using CoreSystems;
 using System;
 
 using System.Collections.Generic;
@@ -27,18 +26,18 @@ public class HammerBouncer : Mechanic {
         Vector3 direction = Vector3.zero;
         // Charge levels outside these three leave the launch vector at zero.
         if (charge == HammerChargeLevel.normal) {
-            direction = new Vector3(Constants.HAMMER_BOUNCER_FORCE_NORMAL * polarity * Constants.HAMMER_BOUNCER_FORCE_FRACTION_SIDE,
-                                       Constants.HAMMER_BOUNCER_FORCE_NORMAL * Constants.HAMMER_BOUNCER_FORCE_FRACTION_UP,
+            direction = new Vector3(CoreSystems.Constants.HAMMER_BOUNCER_FORCE_NORMAL * polarity * CoreSystems.Constants.HAMMER_BOUNCER_FORCE_FRACTION_SIDE,
+                                       CoreSystems.Constants.HAMMER_BOUNCER_FORCE_NORMAL * CoreSystems.Constants.HAMMER_BOUNCER_FORCE_FRACTION_UP,
                                       0); 
         }
         else if (charge == HammerChargeLevel.charged) {
-            direction = new Vector3(Constants.HAMMER_BOUNCER_FORCE_CHARGED * polarity * Constants.HAMMER_BOUNCER_FORCE_FRACTION_SIDE_CHARGED,
-                                       Constants.HAMMER_BOUNCER_FORCE_CHARGED * Constants.HAMMER_BOUNCER_FORCE_FRACTION_UP_CHARGED,
+            direction = new Vector3(CoreSystems.Constants.HAMMER_BOUNCER_FORCE_CHARGED * polarity * CoreSystems.Constants.HAMMER_BOUNCER_FORCE_FRACTION_SIDE_CHARGED,
+                                       CoreSystems.Constants.HAMMER_BOUNCER_FORCE_CHARGED * CoreSystems.Constants.HAMMER_BOUNCER_FORCE_FRACTION_UP_CHARGED,
                                       0);
         }
         else if (charge == HammerChargeLevel.supercharged) {
-            direction = new Vector3(Constants.HAMMER_BOUNCER_FORCE_SUPERCHARGED * polarity * Constants.HAMMER_BOUNCER_FORCE_FRACTION_SIDE_SUPERCHARGED,
-                                        Constants.HAMMER_BOUNCER_FORCE_SUPERCHARGED * Constants.HAMMER_BOUNCER_FORCE_FRACTION_UP_SUPERCHARGED,
+            direction = new Vector3(CoreSystems.Constants.HAMMER_BOUNCER_FORCE_SUPERCHARGED * polarity * CoreSystems.Constants.HAMMER_BOUNCER_FORCE_FRACTION_SIDE_SUPERCHARGED,
+                                        CoreSystems.Constants.HAMMER_BOUNCER_FORCE_SUPERCHARGED * CoreSystems.Constants.HAMMER_BOUNCER_FORCE_FRACTION_UP_SUPERCHARGED,
                                       0);
         }
 
@@ -52,7 +51,7 @@ public class HammerBouncer : Mechanic {
         }
 
         if (bounceSound != null) {
-            SoundManager.PlaySoundEffect(bounceSound, transform.position);
+            CoreSystems.SoundManager.PlaySoundEffect(bounceSound, transform.position);
         }
 
         // occupants is null until something first enters the trigger.

@@ -38,7 +38,7 @@ public class HeadTracker : MonoBehaviour
     void HandleFollowRadiusOnNewOccupant (Creature creature)
     {       
         // Locks onto the first player only, and keeps that target until it leaves the sensor.
-        if (followTarget == null && creature.creatureFaction == CreatureFaction.PLAYER)
+        if (followTarget == null && creature.creatureFaction == Faction.PLAYER)
         {
             followTarget = creature;
         }

@@ -28,7 +28,7 @@ public class Interactive : MonoBehaviour {
     void HandleSensor1OnNewOccupant(Creature creature)
     {
         // Only player-faction creatures become the occupant.
-        if (creature.creatureFaction == Faction.Player)
+        if (creature.creatureFaction == Faction.PLAYER)
         {
             this.occupant = creature;
             this.occupant.CurrentInteractive = this;

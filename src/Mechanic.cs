@@ -1,4 +1,3 @@
-using CoreSystems;
 using UnityEngine;
 
 public class Mechanic : MonoBehaviour {
@@ -10,13 +9,13 @@ public class Mechanic : MonoBehaviour {
     /// negative positions round up.
     /// </summary>
     public string Position2d() {
-        return ("" + (int)(this.gameObject.transform.position.x / Constants.TILE_SIZE) +
-            "," + (int)(this.gameObject.transform.position.y / Constants.TILE_SIZE));
+        return ("" + (int)(this.gameObject.transform.position.x / CoreSystems.Constants.TILE_SIZE) +
+            "," + (int)(this.gameObject.transform.position.y / CoreSystems.Constants.TILE_SIZE));
     }
 
     public Tile2 Position2dTile() {
-        return new Tile2((int)(this.gameObject.transform.position.x / Constants.TILE_SIZE),
-            (int)(this.gameObject.transform.position.y / Constants.TILE_SIZE));
+        return new Tile2((int)(this.gameObject.transform.position.x / CoreSystems.Constants.TILE_SIZE),
+            (int)(this.gameObject.transform.position.y / CoreSystems.Constants.TILE_SIZE));
 
     }
 
@@ -24,10 +23,10 @@ public class Mechanic : MonoBehaviour {
     /// Counts tiles inclusively between the corner tiles; y runs downward from top to bottom.
     /// </summary>
     protected void calculateSize(Vector3 topLeft, Vector3 topRight, Vector3 bottomRight) {
-        int xStart = (int)(topLeft.x / Constants.TILE_SIZE);
-        int xEnd = (int)(topRight.x / Constants.TILE_SIZE);
-        int yStart = (int)(topLeft.y / Constants.TILE_SIZE);
-        int yEnd = (int)(bottomRight.y / Constants.TILE_SIZE);
+        int xStart = (int)(topLeft.x / CoreSystems.Constants.TILE_SIZE);
+        int xEnd = (int)(topRight.x / CoreSystems.Constants.TILE_SIZE);
+        int yStart = (int)(topLeft.y / CoreSystems.Constants.TILE_SIZE);
+        int yEnd = (int)(bottomRight.y / CoreSystems.Constants.TILE_SIZE);
         tilesWidth = ((xEnd - xStart) + 1);
         tilesHeight = ((yStart - yEnd) + 1);
     }
@@ -37,17 +36,17 @@ public class Mechanic : MonoBehaviour {
     /// </summary>
     protected Vector3 calculateColliderCenter() {
         return new Vector3(
-         -1 * Constants.TILE_SIZE / 2 + this.tilesWidth * Constants.TILE_SIZE / 2,
-         ( Constants.TILE_SIZE / 2) + -1 * (this.tilesHeight * Constants.TILE_SIZE) / 2,
+         -1 * CoreSystems.Constants.TILE_SIZE / 2 + this.tilesWidth * CoreSystems.Constants.TILE_SIZE / 2,
+         ( CoreSystems.Constants.TILE_SIZE / 2) + -1 * (this.tilesHeight * CoreSystems.Constants.TILE_SIZE) / 2,
          0
      );
     }
 
     protected Vector3 calculateColliderSize() {
         return new Vector3(
-            (tilesWidth) * Constants.TILE_SIZE,
-            (tilesHeight) * Constants.TILE_SIZE,
-            Constants.TILE_SIZE
+            (tilesWidth) * CoreSystems.Constants.TILE_SIZE,
+            (tilesHeight) * CoreSystems.Constants.TILE_SIZE,
+            CoreSystems.Constants.TILE_SIZE
         );
     }
 

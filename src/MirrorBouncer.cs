@@ -1,4 +1,3 @@
-using CoreSystems;
 using UnityEngine;
 
 public class MirrorBouncer : MonoBehaviour {
@@ -24,7 +23,7 @@ public class MirrorBouncer : MonoBehaviour {
 
         boxCollider = this.gameObject.AddComponent<BoxCollider>();
         boxCollider.isTrigger = true;
-        boxCollider.size = new Vector3(Constants.TILE_SIZE, Constants.TILE_SIZE, Constants.TILE_SIZE);
+        boxCollider.size = new Vector3(CoreSystems.Constants.TILE_SIZE, CoreSystems.Constants.TILE_SIZE, CoreSystems.Constants.TILE_SIZE);
     }
 
     /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using CoreSystems;
 using UnityEngine;
 
 public class MovingPlatform : MonoBehaviour, ITurnable {

@@ -1,5 +1,4 @@
 using System;
-using CoreSystems;
 using UnityEngine;
 using System.Collections.Generic;
 

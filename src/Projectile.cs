@@ -107,7 +107,7 @@ public class Projectile : MonoBehaviour
 
         if (setFactionToPlayer == true)
         {
-            faction = Faction.Player;
+            faction = Faction.PLAYER;
         }
     }
 
@@ -267,7 +267,7 @@ public class Projectile : MonoBehaviour
             {
                 //hammering
                 if ((knockable == true || isKnockableByFireHammer(c))
-                    && c.creatureFaction == Faction.Player
+                    && c.creatureFaction == Faction.PLAYER
                     && c.attackMode == AttackMode.melee
                     && c.JustPressedAttack == true
                    )

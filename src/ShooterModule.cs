@@ -101,7 +101,7 @@ public class ShooterModule : MonoBehaviour
                                 }
                             }
 
-                            if (item != null && item.creatureFaction == CreatureFaction.PLAYER)
+                            if (item != null && item.creatureFaction == Faction.PLAYER)
                             {
                                 target = item;
                                 if (!isBusy && !parent.HurtLock && !overrideReloadTime)

@@ -88,11 +88,11 @@ public class SimpleMovementModule : MonoBehaviour, ITurnable {
         if (animator == null)
             Debug.LogWarning ("animator == null... " + gameObject.name);
 
-        if (animator.AnimatedSprite == null)
+        if (animator.animatedSprite == null)
             Debug.LogWarning ("animator.animatedSprite == null... " + gameObject.name);
 
         // The sensors hang on the sprite, so they flip along with its facing.
-        ledgeSensor = animator.AnimatedSprite.gameObject.AddComponent<LedgeSensorsModule>();
+        ledgeSensor = animator.animatedSprite.gameObject.AddComponent<LedgeSensorsModule>();
         ledgeSensor.init(gameObject.GetComponent<CharacterController>(), sensorsOffset, groundSensorOffsetY);
     }
     
