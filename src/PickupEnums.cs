@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Kinds of powerup; the names are written into save files. hp_up refills hp when taken,
-/// life_max_up raises max hp.
+/// life_max_up raises max hp. A hammer's Type is the powerup that unlocks it, one per hammer element.
 /// </summary>
 public enum PowerupType
 {
@@ -19,7 +19,10 @@ public enum PowerupType
 	gold_artifact_large,
 	soulstone,
 	battery,
-	powercrystal
+	powercrystal,
+	hammer,
+	fire_hammer,
+	frost_hammer
 }
 
 /// <summary>
