@@ -22,6 +22,14 @@ public class PlayerComponent : MonoBehaviour {
 
 	void Update ()
 	{
+		Creature creature = GetComponent<Creature>();
+		creature.Motor.inputMoveDirection = new Vector3(Input.GetAxis("Horizontal"), 0, 0);
+		creature.Motor.inputJump = Input.GetButton("Jump");
+		if (Input.GetButtonDown("Fire1")) creature.PressAttack();
+		if (Input.GetButtonUp("Fire1")) creature.ReleaseAttack();
+		if (Input.GetButtonDown("Fire2")) creature.PressSecondaryAttack();
+		if (Input.GetButtonUp("Fire2")) creature.ReleaseSecondaryAttack();
+
 		// Weapon switching is blocked while Fire1 is held, so a charge keeps its hammer.
 		if (!Input.GetButton("Fire1"))
 		{

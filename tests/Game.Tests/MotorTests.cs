@@ -1,0 +1,136 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+// Issue 3: the player walks, jumps, is hurt and swings through the game's own Creature,
+// CharacterMotor, CharacterAnimator and PlayerComponent, standing on the floor of the host's Area1.
+public class MotorTests : IDisposable
+{
+	readonly string folder = Path.Combine(Path.GetTempPath(), "motor-" + Guid.NewGuid().ToString("N"));
+	readonly Creature player;
+	readonly CharacterAnimator animator;
+
+	public MotorTests()
+	{
+		Engine.Reset();
+		Directory.CreateDirectory(folder);
+		Boot.Start(folder);
+		Engine.Frames(3);
+		CoreSystems.startNewGame(SaveSlot.A, false, false, Character.CharA, CharacterSuit.Normal);
+		for (int i = 0; i < 300 && (Player() == null || Player().Motor == null || !Player().Motor.IsGrounded()); i++) Engine.Frame();
+		Engine.Frames(10);
+		player = Player();
+		animator = player.GetComponent<CharacterAnimator>();
+	}
+
+	public void Dispose()
+	{
+		Engine.Reset();
+		Directory.Delete(folder, true);
+	}
+
+	static Creature Player() { return CoreSystems.GameMaster == null ? null : CoreSystems.GameMaster.PlayerAsCreature; }
+
+	float X { get { return player.transform.position.x; } }
+	float Y { get { return player.transform.position.y; } }
+
+	// The sound effects played so far, from the SoundManager's private effects source.
+	static List<string> Sounds()
+	{
+		object sfx = typeof(SoundManager).GetField("sfxAudioSource", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(CoreSystems.SoundManager);
+		return ((AudioSource)sfx).oneShots.Select(c => c.name).ToList();
+	}
+
+	// How high the player rises above where it stands now.
+	float Rise()
+	{
+		float start = Y, top = Y;
+		for (int i = 0; i < 60; i++) { Engine.Frame(); top = Mathf.Max(top, Y); }
+		return top - start;
+	}
+
+	[Fact]
+	public void HorizontalMovesAndFacesUnlessControlIsOff()
+	{
+		float x = X;
+		Input.SetAxis("Horizontal", 1);
+		Engine.Frames(20);
+		Assert.True(X > x + 20, "moved right");
+		Assert.Equal(1, animator.xDir);
+		x = X;
+		Input.SetAxis("Horizontal", -1);
+		Engine.Frames(20);
+		Assert.True(X < x - 10, "moved left");
+		Assert.Equal(-1, animator.xDir);
+		Input.SetAxis("Horizontal", 0);
+		Engine.Frames(10);
+		player.Motor.canControl = false;
+		x = X;
+		Input.SetAxis("Horizontal", 1);
+		Engine.Frames(20);
+		Assert.Equal(x, X);
+		Assert.Equal(-1, animator.xDir);
+	}
+
+	[Fact]
+	public void JumpRisesAndLandsWithJumpThenLandSounds()
+	{
+		float ground = Y;
+		int before = Sounds().Count;
+		Input.SetButton("Jump", true);
+		Engine.Frames(10);
+		Assert.True(Y > ground + 16, "rose a tile");
+		Assert.False(player.Motor.IsGrounded());
+		Input.SetButton("Jump", false);
+		for (int i = 0; i < 100 && !player.Motor.IsGrounded(); i++) Engine.Frame();
+		Assert.True(player.Motor.IsGrounded());
+		Assert.Equal(ground, Y, 2);
+		Assert.Equal(new[] { "jump", "land" }, Sounds().Skip(before).Where(s => s == "jump" || s == "land"));
+	}
+
+	[Fact]
+	public void HurtLocksControlUntilTheHurtClipEnds()
+	{
+		player.wasHurt(player.transform.position + new Vector3(20, 0, 0), 1, DamageType.Normal);
+		Assert.True(animator.HurtLock);
+		Assert.False(player.Motor.canControl);
+		Assert.False(player.CanAttack);
+		Engine.Frames(40);
+		Assert.False(animator.HurtLock);
+		Assert.True(player.Motor.canControl);
+		Assert.True(player.CanAttack);
+	}
+
+	[Fact]
+	public void Fire1SwingsTheHammerAndThenAllowsAttacksAgain()
+	{
+		CoreSystems.PlayerData.HasAtLeastOneHammer = true;
+		CoreSystems.PlayerData.HammerInventory[0].IsUnlocked = true;
+		Input.SetButton("Fire1", true);
+		Engine.Frame();
+		Assert.True(animator.SwingLock);
+		Assert.False(player.CanAttack);
+		Input.SetButton("Fire1", false);
+		Engine.Frames(30);
+		Assert.False(animator.SwingLock);
+		Assert.True(player.CanAttack);
+	}
+
+	[Fact]
+	public void SetVelocityLaunchesAndLockJumpBreakKeepsTheRise()
+	{
+		player.Motor.SetVelocity(new Vector3(0, 250, 0));
+		Assert.False(player.Motor.IsGrounded());
+		float cut = Rise();
+		Assert.True(player.Motor.IsGrounded());
+		player.Motor.SetVelocity(new Vector3(0, 250, 0));
+		player.Motor.LockJumpBreak();
+		float full = Rise();
+		Assert.True(cut > 8, "launched: " + cut);
+		Assert.True(full > 2 * cut, "full " + full + " cut " + cut);
+	}
+}
