@@ -32,7 +32,7 @@ public static class Boot
 	};
 
 	static Camera cameraPrefab, backgroundCameraPrefab;
-	static GameObject creditsPrefab, dialoguePrefab;
+	public static GameObject creditsPrefab, dialoguePrefab;
 
 	// Starts the game as the player would: saves go in saveFolder; the title screen loads with the first frame.
 	public static void Start(string saveFolder)
@@ -78,7 +78,7 @@ public static class Boot
 
 	// ---- helpers ----
 
-	static GameObject Obj(string name, GameObject parent, float x, float y, float z = 0)
+	public static GameObject Obj(string name, GameObject parent, float x, float y, float z = 0)
 	{
 		GameObject g = new GameObject(name);
 		if (parent != null) g.transform.parent = parent.transform;
@@ -86,7 +86,7 @@ public static class Boot
 		return g;
 	}
 
-	static T Add<T>(GameObject g, Action<T> set) where T : Component
+	public static T Add<T>(GameObject g, Action<T> set) where T : Component
 	{
 		T c = g.AddComponent<T>();
 		set(c);
@@ -100,8 +100,8 @@ public static class Boot
 	}
 
 	static Texture Tex(string name) { return new Texture { name = name }; }
-	static AudioClip Clip(string name, float length = 0.5f) { return new AudioClip { name = name, length = length }; }
-	static AudioClip[] Clips(string name) { return new[] { Clip(name) }; }
+	public static AudioClip Clip(string name, float length = 0.5f) { return new AudioClip { name = name, length = length }; }
+	public static AudioClip[] Clips(string name) { return new[] { Clip(name) }; }
 	static LayerMask Mask(int value) { return new LayerMask { value = value }; }
 
 	// A one-shot effect that removes itself.
@@ -113,7 +113,7 @@ public static class Boot
 		return g;
 	}
 
-	static BoxCollider Box(GameObject g, Vector3 size, bool trigger)
+	public static BoxCollider Box(GameObject g, Vector3 size, bool trigger)
 	{
 		return Add<BoxCollider>(g, b => { b.size = size; b.isTrigger = trigger; });
 	}
@@ -123,7 +123,7 @@ public static class Boot
 		return Add<tk2dSprite>(g, s => s.size = new Vector3(w, h, 0));
 	}
 
-	static tk2dTileMap TileMap(GameObject g, int w, int h, params string[] layers)
+	public static tk2dTileMap TileMap(GameObject g, int w, int h, params string[] layers)
 	{
 		tk2dTileMap map = Add<tk2dTileMap>(g, m => { m.width = w; m.height = h; });
 		map.Layers = new Layer[layers.Length];
@@ -275,6 +275,7 @@ public static class Boot
 			c.JumpEffectPrefab = Effect("JumpDust");
 			c.LandEffectPrefab = Effect("LandDust");
 			c.DeathEffect = Effect("PlayerDeath");
+			c.AnchorEffects = Obj("Anchor effects", p, 0, 0);   // where trails and launch effects hang
 			c.shakeOnDeath = new CameraShakeOnDestruct { duration = 0.5f, intensity = 4 };
 			c.shakeOnHurtPlayerOnly = new CameraShakeOnDestruct { duration = 0.2f, intensity = 2 };
 			c.jumpSounds = Clips("jump"); c.landSounds = Clips("land"); c.footSteps = Clips("footstep");
@@ -287,11 +288,34 @@ public static class Boot
 		{
 			c.hammerSwing = new AnimationClip { name = "HammerSwing", length = 0.3f };
 			c.hammerCharge = new AnimationClip { name = "HammerCharge", length = 0.5f };
+			c.GrenadePrefab = MakeGrenade("Grenade", 10);
+			c.SuperGrenadePrefab = MakeGrenade("SuperGrenade", 20);
 		});
 		return p;
 	}
 
-	// A character in a suit: the animated sprite with its anchors and the hammer's collider.
+	// A thrown grenade: a body falling by its own gravity, with a blast trigger that keeps the walls near it.
+	static Grenade MakeGrenade(string name, int damage)
+	{
+		GameObject g = Engine.CreatePrefab(name);
+		Box(g, new Vector3(6, 6, 16), false);
+		Add<Rigidbody>(g, r => r.useGravity = false);
+		Add<Projectile>(g, p => { p.DisableSimpleProjectile = true; p.impactSfx = Clip("explosion"); p.spawnOnDeath = new GameObject[0]; p.fluidEffects = new ProjectileFluidEffect[0]; });
+		GameObject blast = Obj("Blast", g, 0, 0);
+		Box(blast, new Vector3(64, 64, 16), true);
+		DestructiveCollisionCache cache = blast.AddComponent<DestructiveCollisionCache>();
+		Grenade grenade = Add<Grenade>(g, n =>
+		{
+			n.damage = damage; n.Gravity = -300; n.AddTorque = 5; n.lifeTime = 2; n.collisionCache = cache;
+			n.destructionMode = DestructionMode.onfunction; n.deathEffectPrefab = Effect(name + "Explosion");
+			n.shake = new CameraShakeOnDestruct { duration = 0.3f, intensity = 3 };
+		});
+		cache.parent = grenade;   // Grenade's own Start hides the Destructive one that would set it
+		return grenade;
+	}
+
+	// A character in a suit: the animated sprite with its anchors and the hammer's collider. The art
+	// faces left (front at local -x); the animator flips it with localScale.x.
 	static GameObject MakeSuit(string name)
 	{
 		GameObject s = Engine.CreatePrefab(name);
@@ -303,13 +327,13 @@ public static class Boot
 		});
 		MakeAnchor(s, AnchorType.feet, 0, -14);
 		MakeAnchor(s, AnchorType.fetch_item, 0, 20);
-		MakeAnchor(s, AnchorType.grenade, 6, 4);
-		MakeAnchor(s, AnchorType.projectile, 14, 2);
-		MakeAnchor(s, AnchorType.hammercharge, 6, 8);
-		Animation swing = MakeAnchor(s, AnchorType.hammer, 6, 2).AddComponent<Animation>();
+		MakeAnchor(s, AnchorType.grenade, -6, 4);
+		MakeAnchor(s, AnchorType.projectile, -14, 2);
+		MakeAnchor(s, AnchorType.hammercharge, -6, 8);
+		Animation swing = MakeAnchor(s, AnchorType.hammer, -6, 2).AddComponent<Animation>();
 		swing.AddClip(new AnimationClip { name = "HammerSwing", length = 0.3f });
 		swing.AddClip(new AnimationClip { name = "HammerCharge", length = 0.5f });
-		GameObject hit = Obj("HammerCollider", s, 14, 2);
+		GameObject hit = Obj("HammerCollider", s, -14, 2);
 		Box(hit, new Vector3(16, 24, 16), true);
 		hit.AddComponent<HammerCollider>();
 		return s;

@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class DestructionListener : MonoBehaviour {
 
-    void OnDestruct()
+    void OnDestroy()
     {
         Debug.LogError(gameObject.name + " was destroyed!");
     }

@@ -21,7 +21,7 @@ public class ParticleSpawner : MonoBehaviour {
         {
             // Full health waits endDuration and zero health waits startDuration, with values in
             // between lerped.
-            float newDuration = Mathf.Lerp(startDuration, endDuration, (float)(creature.currentHp / creature.MaxHp));
+            float newDuration = Mathf.Lerp(startDuration, endDuration, (float)creature.currentHp / creature.MaxHp);
             yield return new WaitForSeconds(newDuration);
             Instantiate(prefab, transform.position + new Vector3(0, 0, -5), Quaternion.identity);
 

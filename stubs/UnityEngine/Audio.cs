@@ -11,7 +11,8 @@ namespace UnityEngine
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public float volume = 1;
+		[SerializeField] float vol = 1;
+		public float volume { get { return vol; } set { vol = System.Math.Max(0f, System.Math.Min(1f, value)); } }   // kept in 0..1
 		public bool loop;
 		// Stand-in only: every clip given to PlayOneShot, so tests can see sounds played.
 		[System.NonSerialized] public List<AudioClip> oneShots = new List<AudioClip>();

@@ -4,7 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine {
-	// World = parent.position + parent.rotation * localPosition; scale doesn't move children.
+	// World = parent.position + parent.rotation * (parent.localScale * localPosition), up the chain.
 	public class Transform : Component, IEnumerable {
 		[NonSerialized] internal Vector3 lp;
 		[NonSerialized] internal Quaternion lr = Quaternion.identity;
@@ -19,10 +19,16 @@ namespace UnityEngine {
 		public Vector3 position {
 			get {
 				Vector3 p = lp;
-				for (Transform t = par; t != null; t = t.par) p = t.lr * p + t.lp;
+				for (Transform t = par; t != null; t = t.par) p = t.lr * new Vector3(t.ls.x * p.x, t.ls.y * p.y, t.ls.z * p.z) + t.lp;
 				return p;
 			}
-			set { lp = par == null ? value : Inverse(par.rotation) * (value - par.position); }
+			set { lp = par == null ? value : ToLocal(par, value); }
+		}
+
+		// A world point in t's own space (a zero scale leaves that axis as it is).
+		static Vector3 ToLocal(Transform t, Vector3 w) {
+			Vector3 v = Inverse(t.lr) * ((t.par == null ? w : ToLocal(t.par, w)) - t.lp);
+			return new Vector3(t.ls.x == 0 ? v.x : v.x / t.ls.x, t.ls.y == 0 ? v.y : v.y / t.ls.y, t.ls.z == 0 ? v.z : v.z / t.ls.z);
 		}
 
 		public Quaternion rotation {
