@@ -161,9 +161,7 @@ public class SimpleMovementModule : MonoBehaviour, ITurnable {
 
                 if (tempX != 0)
                 {
-                    // Inverted sign: player to the right gives -1, matching sensors placed on
-                    // negative X.
-                    tempX = tempX > 0 ? -1 : 1;
+                    tempX = tempX > 0 ? 1 : -1;
                     if (currentDirection.x != tempX)
                     {
                         currentDirection.x = tempX;
