@@ -60,6 +60,7 @@ public class MapManager : UIComponent {
 	/// </summary>
 	void OnDestroy() {
 		Destroy(playerIndicator.gameObject);
+		Destroy(mapMarker.gameObject);
 		if(mapCamera != null) {
 			Destroy(mapCamera.gameObject);
 		}
