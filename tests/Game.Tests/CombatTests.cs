@@ -7,29 +7,14 @@ using Xunit;
 
 // Issue 10: hammer, grenades, projectiles, spike balls, creature damage and drops, with the player of a new
 // game standing in the host's Area1 at (96, 24) facing right, its hammer collider reaching x 102-118.
-public class CombatTests : IDisposable
+public class CombatTests : GameTest
 {
-	readonly string folder = Path.Combine(Path.GetTempPath(), "combat-" + Guid.NewGuid().ToString("N"));
 	readonly Creature player;
 
 	public CombatTests()
 	{
-		Directory.CreateDirectory(folder);
-		Boot.Start(folder);
-		Engine.Frames(3);
-		CoreSystems.startNewGame(SaveSlot.A, false, false, Character.CharA, CharacterSuit.Normal);
-		for (int i = 0; i < 300 && (Player() == null || Player().Motor == null || !Player().Motor.IsGrounded()); i++) Engine.Frame();
-		Engine.Frames(10);
-		player = Player();
+		player = NewGame();
 	}
-
-	public void Dispose()
-	{
-		Engine.Reset();
-		Directory.Delete(folder, true);
-	}
-
-	static Creature Player() { return CoreSystems.GameMaster == null ? null : CoreSystems.GameMaster.PlayerAsCreature; }
 
 	static PlayerData Data { get { return CoreSystems.PlayerData; } }
 

@@ -7,32 +7,17 @@ using Xunit;
 
 // Issue 7: the level mechanics in an Area1 built the way the host builds areas; Area.Start hands each
 // configuration to its object. The player stands at (96, 24) facing right, its hammer reaching x 102-118.
-public class MechanicsTests : IDisposable
+public class MechanicsTests : GameTest
 {
-	readonly string folder = Path.Combine(Path.GetTempPath(), "mech-" + Guid.NewGuid().ToString("N"));
 	Action<Area, GameObject> mechanics;   // adds the test's mechanics each time the area is built
 
-	public MechanicsTests() { Directory.CreateDirectory(folder); }
-
-	public void Dispose()
-	{
-		Engine.Reset();
-		Directory.Delete(folder, true);
-	}
-
 	static GameDataUtil Data { get { return CoreSystems.GameDataUtil; } }
-	static Creature Player() { return CoreSystems.GameMaster == null ? null : CoreSystems.GameMaster.PlayerAsCreature; }
 
 	// Boots, swaps in this test's Area1, starts a new game and waits until the player stands in the area.
 	void Play(Action<Area, GameObject> build)
 	{
 		mechanics = build;
-		Boot.Start(folder);
-		Engine.RegisterScene("Area1", AreaScene);
-		Engine.Frames(3);
-		CoreSystems.startNewGame(SaveSlot.A, false, false, Character.CharA, CharacterSuit.Normal);
-		for (int i = 0; i < 300 && (Player() == null || Player().Motor == null || !Player().Motor.IsGrounded()); i++) Engine.Frame();
-		Engine.Frames(10);
+		NewGame(() => Engine.RegisterScene("Area1", AreaScene));
 		CoreSystems.PlayerData.HasAtLeastOneHammer = true;
 		CoreSystems.PlayerData.HammerInventory[0].IsUnlocked = true;
 	}

@@ -8,32 +8,16 @@ using Xunit;
 
 // Issue 3: the player walks, jumps, is hurt and swings through the game's own Creature,
 // CharacterMotor, CharacterAnimator and PlayerComponent, standing on the floor of the host's Area1.
-public class MotorTests : IDisposable
+public class MotorTests : GameTest
 {
-	readonly string folder = Path.Combine(Path.GetTempPath(), "motor-" + Guid.NewGuid().ToString("N"));
 	readonly Creature player;
 	readonly CharacterAnimator animator;
 
 	public MotorTests()
 	{
-		Engine.Reset();
-		Directory.CreateDirectory(folder);
-		Boot.Start(folder);
-		Engine.Frames(3);
-		CoreSystems.startNewGame(SaveSlot.A, false, false, Character.CharA, CharacterSuit.Normal);
-		for (int i = 0; i < 300 && (Player() == null || Player().Motor == null || !Player().Motor.IsGrounded()); i++) Engine.Frame();
-		Engine.Frames(10);
-		player = Player();
+		player = NewGame();
 		animator = player.GetComponent<CharacterAnimator>();
 	}
-
-	public void Dispose()
-	{
-		Engine.Reset();
-		Directory.Delete(folder, true);
-	}
-
-	static Creature Player() { return CoreSystems.GameMaster == null ? null : CoreSystems.GameMaster.PlayerAsCreature; }
 
 	float X { get { return player.transform.position.x; } }
 	float Y { get { return player.transform.position.y; } }

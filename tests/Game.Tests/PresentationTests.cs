@@ -7,26 +7,12 @@ using UnityEngine;
 using Xunit;
 
 // Issue 9: camera, fades, background, sound and music, sequences and small effects.
-public class PresentationTests : IDisposable
+public class PresentationTests : GameTest
 {
-	readonly string folder = Path.Combine(Path.GetTempPath(), "present-" + Guid.NewGuid().ToString("N"));
-
-	public PresentationTests() { Directory.CreateDirectory(folder); Probe.Started.Clear(); }
-
-	public void Dispose() { Engine.Reset(); Directory.Delete(folder, true); }
+	public PresentationTests() { Probe.Started.Clear(); }
 
 	// A new game, the player standing at Area1's first entrance.
-	Creature Play()
-	{
-		Boot.Start(folder);
-		Engine.Frames(3);
-		CoreSystems.startNewGame(SaveSlot.A, false, false, Character.CharA, CharacterSuit.Normal);
-		for (int i = 0; i < 300 && (Player() == null || Player().Motor == null || !Player().Motor.IsGrounded()); i++) Engine.Frame();
-		Engine.Frames(10);
-		return Player();
-	}
-
-	static Creature Player() { return CoreSystems.GameMaster == null ? null : CoreSystems.GameMaster.PlayerAsCreature; }
+	Creature Play() { return NewGame(); }
 
 	static GameObject Prefab(string name) { return Engine.CreatePrefab(name); }
 	static GameObject Probed(string name) { return Prefab(name).AddComponent<Probe>().gameObject; }

@@ -6,30 +6,15 @@ using Xunit;
 
 // Issue 8: enemies, spawners, platforms, fluids, bouncers and forces in the host's Area1 (floor top at
 // y 8, walls at x -8 and 504), with the player of a new game standing at (96, 22).
-public class WorldTests : IDisposable
+public class WorldTests : GameTest
 {
-	readonly string folder = Path.Combine(Path.GetTempPath(), "world-" + Guid.NewGuid().ToString("N"));
 	readonly Creature player;
 
 	public WorldTests()
 	{
-		Directory.CreateDirectory(folder);
 		Launches.Of.Clear();
-		Boot.Start(folder);
-		Engine.Frames(3);
-		CoreSystems.startNewGame(SaveSlot.A, false, false, Character.CharA, CharacterSuit.Normal);
-		for (int i = 0; i < 300 && (Player() == null || Player().Motor == null || !Player().Motor.IsGrounded()); i++) Engine.Frame();
-		Engine.Frames(10);
-		player = Player();
+		player = NewGame();
 	}
-
-	public void Dispose()
-	{
-		Engine.Reset();
-		Directory.Delete(folder, true);
-	}
-
-	static Creature Player() { return CoreSystems.GameMaster == null ? null : CoreSystems.GameMaster.PlayerAsCreature; }
 
 	// An enemy prefab built like the host's player: Creature, CharacterController, CharacterMotor and
 	// CharacterAnimator with its animated sprite child, then the caller's parts.

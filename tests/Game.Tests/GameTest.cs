@@ -1,0 +1,31 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+// Base of the job tests: a fresh save folder, and a new game whose player stands in the host's Area1.
+public abstract class GameTest : IDisposable
+{
+	protected readonly string folder = Path.Combine(Path.GetTempPath(), "game-" + Guid.NewGuid().ToString("N"));
+
+	protected GameTest() { Directory.CreateDirectory(folder); }
+
+	public void Dispose()
+	{
+		Engine.Reset();
+		Directory.Delete(folder, true);
+	}
+
+	protected static Creature Player() { return CoreSystems.GameMaster == null ? null : CoreSystems.GameMaster.PlayerAsCreature; }
+
+	// Boots (then lets the test swap scenes), starts a new game on slot A and runs until the player stands.
+	protected Creature NewGame(Action scenes = null)
+	{
+		Boot.Start(folder);
+		if (scenes != null) scenes();
+		Engine.Frames(3);
+		CoreSystems.startNewGame(SaveSlot.A, false, false, Character.CharA, CharacterSuit.Normal);
+		for (int i = 0; i < 300 && (Player() == null || Player().Motor == null || !Player().Motor.IsGrounded()); i++) Engine.Frame();
+		Engine.Frames(10);
+		return Player();
+	}
+}
