@@ -56,7 +56,7 @@ namespace UnityEngine {
 
 		public static void Frames(int n) { for (int i = 0; i < n; i++) Frame(); }
 
-		// One frame of 0.02 s, in the order CONTRACT.md gives.
+		// One frame of 0.02 s: Start, FixedUpdate and physics, Update, coroutines, LateUpdate, OnGUI, end of frame.
 		public static void Frame() {
 			// Start, also for behaviours that appear during this phase.
 			bool again = true;
