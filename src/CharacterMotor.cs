@@ -37,6 +37,7 @@ public class CharacterMotor : MonoBehaviour {
 	[System.NonSerialized] bool rising;       // in the air after a jump or an upward SetVelocity
 	[System.NonSerialized] bool breakLocked;  // LockJumpBreak was called for this rise
 	[System.NonSerialized] bool jumpUsed;     // the held button already made a jump
+	[System.NonSerialized] bool doubleJumped; // the player's one jump in the air since it left the ground
 	[System.NonSerialized] bool zHeld;
 	[System.NonSerialized] float lockedZ;
 	CharacterController controller;
@@ -57,6 +58,12 @@ public class CharacterMotor : MonoBehaviour {
 			grounded = false;
 			rising = true;
 		}
+	}
+
+	/// <summary>The player, once the double_jump powerup is taken (PlayerData.HasDoubleJump).</summary>
+	bool CanDoubleJump() {
+		Creature creature = GetComponent<Creature>();
+		return creature != null && creature.creatureFaction == Faction.PLAYER && !CoreSystems.isNull() && CoreSystems.PlayerData.HasDoubleJump;
 	}
 
 	void FixedUpdate() {
@@ -85,6 +92,14 @@ public class CharacterMotor : MonoBehaviour {
 			rising = true;
 			breakLocked = false;
 			SendMessage("OnJump", null, SendMessageOptions.DontRequireReceiver);
+		} else if (!grounded && held && !jumpUsed && !doubleJumped && CanDoubleJump()) {
+			v.y = (float)System.Math.Sqrt(2 * g * jumpHeight);
+			jumpUsed = doubleJumped = rising = true;
+			breakLocked = false;
+			Creature creature = GetComponent<Creature>();
+			if (creature.DoubleJumpEffectPrefab != null) {
+				Instantiate(creature.DoubleJumpEffectPrefab, (creature.AnchorFeet != null ? creature.AnchorFeet.transform : transform).position, Quaternion.identity);
+			}
 		} else if (rising && v.y > 0 && canControl && !held && !breakLocked) {
 			g *= jumpBreakGravity;
 		}
@@ -107,6 +122,7 @@ public class CharacterMotor : MonoBehaviour {
 
 		bool wasGrounded = grounded;
 		grounded = controller.isGrounded;
+		if (grounded) doubleJumped = false;
 		if (grounded && !wasGrounded) {
 			rising = false;
 			breakLocked = false;

@@ -105,6 +105,26 @@ public class MotorTests : GameTest
 	}
 
 	[Fact]
+	public void ASecondJumpInTheAirNeedsTheDoubleJumpPowerup()
+	{
+		float ground = Y;
+		float[] tops = new float[2];
+		for (int n = 0; n < 2; n++)
+		{
+			CoreSystems.PlayerData.HasDoubleJump = n == 1;
+			Input.SetButton("Jump", true);
+			Engine.Frames(15);
+			Input.SetButton("Jump", false);
+			Engine.Frame();
+			Input.SetButton("Jump", true);
+			for (int i = 0; i < 25; i++) { Engine.Frame(); tops[n] = Mathf.Max(tops[n], Y - ground); }
+			Input.SetButton("Jump", false);
+			for (int i = 0; i < 100 && !player.Motor.IsGrounded(); i++) Engine.Frame();
+		}
+		Assert.True(tops[0] < 60 && tops[1] > 90, "without " + tops[0] + ", with " + tops[1]);
+	}
+
+	[Fact]
 	public void SetVelocityLaunchesAndLockJumpBreakKeepsTheRise()
 	{
 		player.Motor.SetVelocity(new Vector3(0, 250, 0));
