@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 
@@ -7,7 +8,11 @@ public abstract class GameTest : IDisposable
 {
 	protected readonly string folder = Path.Combine(Path.GetTempPath(), "game-" + Guid.NewGuid().ToString("N"));
 
-	protected GameTest() { Directory.CreateDirectory(folder); }
+	protected GameTest()
+	{
+		Directory.CreateDirectory(folder);
+		Probe.Started.Clear();
+	}
 
 	public void Dispose()
 	{
@@ -28,4 +33,11 @@ public abstract class GameTest : IDisposable
 		Engine.Frames(10);
 		return Player();
 	}
+}
+
+// Records the objects that started, so a test can see what a spawner made.
+public class Probe : MonoBehaviour
+{
+	public static readonly List<Probe> Started = new List<Probe>();
+	void Start() { Started.Add(this); }
 }

@@ -229,17 +229,10 @@ public class MechanicsTests : GameTest
 		Assert.Empty(Engine.Errors);
 	}
 
-	// Counts the effects spawned.
-	class Spawned : MonoBehaviour
-	{
-		public static int Count;
-		void Start() { Count++; }
-	}
-
 	static GameObject CountedPrefab(string name)
 	{
 		GameObject g = Engine.CreatePrefab(name);
-		g.AddComponent<Spawned>();
+		g.AddComponent<Probe>();
 		return g;
 	}
 
@@ -270,14 +263,14 @@ public class MechanicsTests : GameTest
 			SetTiles(root, 19, 1, 21, 3);
 			wall = Boot.Add<DestructibleWall>(Boot.Obj("Wall", root, 320, 16), w => { w.clearMode = TileClearMode.up; w.DestructionEffectPrefab = CountedPrefab("Dust"); });
 		});
-		Spawned.Count = 0;
+		Probe.Started.Clear();
 		Throw(320, 80, DestructionMode.oncollision, 2);
 		Engine.Frames(15);
 		Assert.True(wall != null);   // not yet in reach
 		Engine.Frames(10);
 		Assert.True(wall == null);
 		Assert.Equal(new[] { -1, -1, -1, -1, 3, 3 }, new[] { Tile(0, 20, 1), Tile(1, 20, 1), Tile(0, 20, 2), Tile(1, 20, 2), Tile(0, 21, 1), Tile(0, 20, 3) });
-		Assert.Equal(2, Spawned.Count);
+		Assert.Equal(2, Probe.Started.Count);
 		Assert.True(Data.getFlagState("Area1.destructiblewall.20,1"));
 
 		Reload();
@@ -305,7 +298,7 @@ public class MechanicsTests : GameTest
 				DestructionEffect = CountedPrefab("Rubble"), effectDensity = 1
 			});
 		});
-		Spawned.Count = 0;
+		Probe.Started.Clear();
 		Grenade grenade = Throw(345, 40, DestructionMode.onfunction, 0.2f);
 		Engine.Frames(5);
 		Assert.True(block.GetComponent<BoxCollider>().isTrigger == false);
@@ -316,7 +309,7 @@ public class MechanicsTests : GameTest
 		Assert.Equal(3, Tile(0, 22, 3));   // cleared after destructionDelay
 		Engine.Frames(40);
 		Assert.Equal(new[] { -1, -1, -1, -1, -1, -1, 3, 3 }, new[] { 22, 23, 24 }.SelectMany(x => new[] { Tile(0, x, 3), Tile(1, x, 2) }).Concat(new[] { Tile(0, 21, 3), Tile(0, 22, 4) }));
-		Assert.Equal(6, Spawned.Count);
+		Assert.Equal(6, Probe.Started.Count);
 		Assert.Empty(Engine.Errors);
 	}
 

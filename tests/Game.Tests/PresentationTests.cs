@@ -9,8 +9,6 @@ using Xunit;
 // Issue 9: camera, fades, background, sound and music, sequences and small effects.
 public class PresentationTests : GameTest
 {
-	public PresentationTests() { Probe.Started.Clear(); }
-
 	// A new game, the player standing at Area1's first entrance.
 	Creature Play() { return NewGame(); }
 
@@ -448,11 +446,4 @@ public class PresentationTests : GameTest
 		Assert.Equal(player.transform.position.z - 5, Probe.Started[0].transform.position.z);
 		Assert.Empty(Engine.Errors);
 	}
-}
-
-// Records the objects that started, so a test can see what a spawner made.
-public class Probe : MonoBehaviour
-{
-	public static readonly List<Probe> Started = new List<Probe>();
-	void Start() { Started.Add(this); }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -12,7 +13,6 @@ public class WorldTests : GameTest
 
 	public WorldTests()
 	{
-		Launches.Of.Clear();
 		player = NewGame();
 	}
 
@@ -47,17 +47,11 @@ public class WorldTests : GameTest
 		Boot.Box(g, new Vector3(4, 4, 16), true);
 		Boot.Add<Projectile>(g, p => { p.damage = 1; p.spawnOnDeath = new GameObject[0]; p.limitLifetime = true; p.lifeTime = 1; });
 		Boot.Add<Rigidbody>(g, r => { r.isKinematic = true; r.useGravity = false; });
-		g.AddComponent<Launches>();
+		g.AddComponent<Probe>();
 		return g;
 	}
 
-	public class Launches : MonoBehaviour
-	{
-		public static Dictionary<string, int> Of = new Dictionary<string, int>();
-		void Start() { int n; Of.TryGetValue(name, out n); Of[name] = n + 1; }
-	}
-
-	static int Count(string shot) { int n; Launches.Of.TryGetValue(shot + "(Clone)", out n); return n; }
+	static int Count(string shot) { return Probe.Started.Count(p => p.name == shot + "(Clone)"); }
 
 	static void Aim(ShooterModule s, string shot, float range, float reload)
 	{
@@ -242,7 +236,7 @@ public class WorldTests : GameTest
 	{
 		GameObject g = Engine.CreatePrefab(name);
 		if (size > 0) Boot.Add<tk2dSprite>(g, s => s.size = new Vector3(size, size, 0));
-		g.AddComponent<Launches>();
+		g.AddComponent<Probe>();
 		return g;
 	}
 
