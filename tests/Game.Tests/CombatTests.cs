@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -57,23 +56,10 @@ public class CombatTests : GameTest
 		return g;
 	}
 
-	// Every live T, by the stand-in's own lookup (the game never searches for objects).
-	static T[] Live<T>()
-	{
-		MethodInfo find = typeof(UnityEngine.Object).GetMethod("FindLive", BindingFlags.Static | BindingFlags.NonPublic);
-		return ((System.Collections.Generic.List<T>)find.MakeGenericMethod(typeof(T)).Invoke(null, null)).ToArray();
-	}
-
 	static ChargeEffect Charge(bool super)
 	{
 		GameObject g = Engine.CreatePrefab(super ? "SuperCharge" : "Charge");
 		return Boot.Add<ChargeEffect>(g, c => { c.super = super; c.particleSystems = new ParticleSystem[0]; c.chargeCompleteEffect = Engine.CreatePrefab("ChargeDone"); });
-	}
-
-	static System.Collections.Generic.List<string> Sounds()
-	{
-		FieldInfo sfx = typeof(SoundManager).GetField("sfxAudioSource", BindingFlags.Instance | BindingFlags.NonPublic);
-		return ((AudioSource)sfx.GetValue(CoreSystems.SoundManager)).oneShots.Select(c => c.name).ToList();
 	}
 
 	static Hammer ArmHammer()

@@ -1,6 +1,9 @@
+global using static Peek;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 
 // Base of the job tests: a fresh save folder, and a new game whose player stands in the host's Area1.
@@ -40,4 +43,20 @@ public class Probe : MonoBehaviour
 {
 	public static readonly List<Probe> Started = new List<Probe>();
 	void Start() { Started.Add(this); }
+}
+
+// Reads what the game keeps private, or the stand-in internal, where a test must look.
+public static class Peek
+{
+	public static object Private(object o, string field) { return o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o); }
+
+	// The sound effects played so far, from the SoundManager's private effects source.
+	public static List<string> Sounds() { return ((AudioSource)Private(CoreSystems.SoundManager, "sfxAudioSource")).oneShots.Select(c => c.name).ToList(); }
+
+	// Every live T, through the stand-in's own lookup (the game never searches for objects).
+	public static T[] Live<T>()
+	{
+		MethodInfo find = typeof(UnityEngine.Object).GetMethod("FindLive", BindingFlags.Static | BindingFlags.NonPublic);
+		return ((List<T>)find.MakeGenericMethod(typeof(T)).Invoke(null, null)).ToArray();
+	}
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -20,11 +19,7 @@ public class MenuTests : IDisposable
 	static void Click(string text, int frames = 3) { GUILayout.Click(text); Engine.Frames(frames); }
 
 	// The one live T, through the stand-in's own lookup (the game never searches for objects).
-	static T Live<T>()
-	{
-		MethodInfo find = typeof(UnityEngine.Object).GetMethod("FindLive", BindingFlags.Static | BindingFlags.NonPublic);
-		return ((List<T>)find.MakeGenericMethod(typeof(T)).Invoke(null, null)).SingleOrDefault();
-	}
+	static T Live<T>() { return Peek.Live<T>().SingleOrDefault(); }
 
 	[Fact]
 	public void TitleOptionsAboutAndExit()

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -21,13 +20,6 @@ public class MotorTests : GameTest
 
 	float X { get { return player.transform.position.x; } }
 	float Y { get { return player.transform.position.y; } }
-
-	// The sound effects played so far, from the SoundManager's private effects source.
-	static List<string> Sounds()
-	{
-		object sfx = typeof(SoundManager).GetField("sfxAudioSource", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(CoreSystems.SoundManager);
-		return ((AudioSource)sfx).oneShots.Select(c => c.name).ToList();
-	}
 
 	// How high the player rises above where it stands now.
 	float Rise()

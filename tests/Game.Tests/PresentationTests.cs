@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -276,10 +275,8 @@ public class PresentationTests : GameTest
 		Assert.Empty(Engine.Errors);
 	}
 
-	static object Private(object o, string field) { return o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o); }
 
 	// The sound effects played so far.
-	static List<string> Sounds() { return ((AudioSource)Private(CoreSystems.SoundManager, "sfxAudioSource")).oneShots.Select(c => c.name).ToList(); }
 
 	[Fact]
 	public void BackgroundLayerCamerasMoveByTheirSpeedWithTheMainCameraAndGoOnQuit()

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -77,14 +76,7 @@ public class SessionTests : IDisposable
 	// A prefab the PrefabsContainer hands out by name, added after it has started.
 	static void AddPrefab(string name)
 	{
-		((Dictionary<string, GameObject>)typeof(PrefabsContainer).GetField("prefabsDicitonary", BindingFlags.Instance | BindingFlags.NonPublic)
-			.GetValue(CoreSystems.PrefabsContainer)).Add(name, Engine.CreatePrefab(name));
-	}
-
-	static List<string> Sounds()
-	{
-		object sfx = typeof(SoundManager).GetField("sfxAudioSource", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(CoreSystems.SoundManager);
-		return ((AudioSource)sfx).oneShots.Select(c => c.name).ToList();
+		((Dictionary<string, GameObject>)Private(CoreSystems.PrefabsContainer, "prefabsDicitonary")).Add(name, Engine.CreatePrefab(name));
 	}
 
 	[Fact]
