@@ -18,7 +18,7 @@ public class Powerup : MonoBehaviour
 		{
 			return;
 		}
-		Creature creature = FindCreature(other);
+		Creature creature = other.gameObject.GetComponent<Creature>();
 		if (creature == null || creature.creatureFaction != Faction.PLAYER)
 		{
 			return;
@@ -31,22 +31,5 @@ public class Powerup : MonoBehaviour
 		taken = true;
 		CoreSystems.GameMaster.TakePowerup(conf, itemName, itemDescription);
 		Destroy(gameObject);
-	}
-
-	/// <summary>
-	/// The creature on the collider's object or on one of its parents (the player's trigger box
-	/// is a child of the player).
-	/// </summary>
-	public static Creature FindCreature(Collider other)
-	{
-		for (Transform t = other.transform; t != null; t = t.parent)
-		{
-			Creature creature = t.GetComponent<Creature>();
-			if (creature != null)
-			{
-				return creature;
-			}
-		}
-		return null;
 	}
 }

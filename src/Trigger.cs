@@ -14,7 +14,7 @@ public class Trigger : MonoBehaviour
 
 	void OnTriggerEnter(Collider other)
 	{
-		Creature player = Powerup.FindCreature(other);
+		Creature player = other.gameObject.GetComponent<Creature>();
 		if (used || player == null || player.creatureFaction != Faction.PLAYER)
 		{
 			return;
