@@ -49,7 +49,7 @@ namespace UnityEngine {
 		internal static List<T> FindLive<T>() {
 			List<T> r = new List<T>();
 			foreach (GameObject g in Engine.objects) {
-				if (g.destroyed || g.IsAsset || !g.activeInHierarchy) continue;
+				if (!g.IsLive || !g.activeInHierarchy) continue;
 				foreach (Component c in g.components) {
 					if (c is T && !c.destroyed) r.Add((T)(object)c);
 				}

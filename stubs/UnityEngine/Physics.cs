@@ -83,7 +83,6 @@ namespace UnityEngine
 					if (gap < allowed - 1e-4f) { allowed = gap; stoppers.Clear(); }
 					if (gap <= allowed + 1e-4f) stoppers.Add(i);
 				}
-				if (allowed > System.Math.Abs(d)) allowed = System.Math.Abs(d);
 				Physics.Set(ref pos, ax, Physics.Get(pos, ax) + (d > 0 ? allowed : -allowed));
 				if (stoppers.Count == 0 || allowed >= System.Math.Abs(d)) continue;
 				flags |= ax != 1 ? CollisionFlags.Sides : d < 0 ? CollisionFlags.Below : CollisionFlags.Above;
