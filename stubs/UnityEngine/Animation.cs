@@ -74,7 +74,6 @@ namespace UnityEngine
 		// True for duration seconds of scaled time after this (or a particle system below it) was made.
 		public bool IsAlive()
 		{
-			if (Time.time - startTime < duration) return true;
 			foreach (ParticleSystem p in gameObject.GetComponentsInChildren<ParticleSystem>())
 				if (Time.time - p.startTime < p.duration) return true;
 			return false;
