@@ -7,7 +7,6 @@ namespace UnityEngine
 	// with Screen.width / Screen.height aspect. Rotation and the viewport rect are ignored by the mapping.
 	public class Camera : Behaviour
 	{
-		public bool orthographic = true;
 		public float orthographicSize = 5;
 		public int cullingMask = -1;
 		public CameraClearFlags clearFlags;
