@@ -274,6 +274,7 @@ public static class Boot
 			c.RunEffectPrefab = Effect("RunDust");
 			c.JumpEffectPrefab = Effect("JumpDust");
 			c.LandEffectPrefab = Effect("LandDust");
+			c.DoubleJumpEffectPrefab = Effect("DoubleJumpDust");
 			c.DeathEffect = Effect("PlayerDeath");
 			c.AnchorEffects = Obj("Anchor effects", p, 0, 0);   // where trails and launch effects hang
 			c.shakeOnDeath = new CameraShakeOnDestruct { duration = 0.5f, intensity = 4 };

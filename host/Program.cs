@@ -30,6 +30,7 @@ public static class Program
 				switch (command)
 				{
 					case "quit":
+						Application.Quit();
 						return 0;
 					case "click":
 						GUILayout.Click(arg);
@@ -68,6 +69,7 @@ public static class Program
 			Console.WriteLine("> " + line);
 			Console.WriteLine(Boot.Status());
 		}
+		if (!Engine.QuitRequested) Application.Quit();
 		return 0;
 	}
 

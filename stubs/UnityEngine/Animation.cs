@@ -10,17 +10,27 @@ namespace UnityEngine
 
 	public class AnimationState
 	{
-		public float time;     // where the next Play of this clip starts
+		internal Animation owner;
+		float next, startTime;
 		public float length;
+
+		// On the playing clip, where it is, and setting it moves the clip there; else where its next Play starts.
+		public float time
+		{
+			get { return owner.playing == this ? Time.time - startTime : next; }
+			set { if (owner.playing == this) startTime = Time.time - value; else next = value; }
+		}
+
+		internal void Start() { startTime = Time.time - next; next = 0; }
 	}
 
 	public class Animation : Behaviour
 	{
 		public AnimationClip clip;
+		public bool playAutomatically = true;
 		[SerializeField] List<AnimationClip> clips = new List<AnimationClip>();
 		[System.NonSerialized] Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
-		[System.NonSerialized] AnimationState playing;
-		[System.NonSerialized] float startTime;
+		[System.NonSerialized] internal AnimationState playing;
 
 		// Stand-in only: registers a clip for Play(name) and this[name].
 		public void AddClip(AnimationClip c) { clips.Add(c); }
@@ -36,14 +46,19 @@ namespace UnityEngine
 				AnimationClip c = clips.Find(x => x != null && x.name == clipName);
 				if (c == null && clip != null && clip.name == clipName) c = clip;
 				if (c == null) return null;
-				return states[clipName] = new AnimationState { length = c.length };
+				return states[clipName] = new AnimationState { owner = this, length = c.length };
 			}
 		}
 
 		// True while the playing clip's length of scaled time has not passed.
 		public bool isPlaying
 		{
-			get { return playing != null && Time.time - startTime < playing.length; }
+			get { return playing != null && playing.time < playing.length; }
+		}
+
+		void Awake()
+		{
+			if (playAutomatically) Play();
 		}
 
 		public void Play()
@@ -55,9 +70,8 @@ namespace UnityEngine
 		{
 			AnimationState s = this[clipName];
 			if (s == null) return;
+			s.Start();
 			playing = s;
-			startTime = Time.time - s.time;
-			s.time = 0;
 		}
 
 		public void Stop() { playing = null; }

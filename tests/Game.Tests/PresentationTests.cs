@@ -190,6 +190,16 @@ public class PresentationTests : GameTest
 		Engine.Frame();
 		Assert.InRange(one["Spin"].time, 0.001f, 2f);
 		Assert.NotEqual(one["Spin"].time, two["Spin"].time);
+		// Each plays from its own random time, so each ends after the rest of its 2 s clip.
+		Animation[] spins = { one, two };
+		float[] left = spins.Select(n => 2 - n["Spin"].time).ToArray(), ended = new float[2];
+		Assert.True(one.isPlaying && two.isPlaying);
+		for (int i = 1; i <= 110; i++)
+		{
+			Engine.Frame();
+			for (int k = 0; k < 2; k++) if (ended[k] == 0 && !spins[k].isPlaying) ended[k] = i * 0.02f;
+		}
+		for (int k = 0; k < 2; k++) Assert.InRange(ended[k] - left[k], 0f, 0.021f);
 
 		// SpriteFlasher ignores a flash while one runs; AutoFlasher flashes on real time.
 		GameObject f = new GameObject("Flasher");
