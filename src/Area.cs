@@ -139,7 +139,7 @@ public class Area : MonoBehaviour {
             counter += Time.deltaTime;
             if (destructibleWalls != null) {
                 if (destructibleWalls.Count > 0) {
-                    if (counter > Mathf.Max(5 / destructibleWalls.Count , 0.15f)) {
+                    if (counter > Mathf.Max(5.0f / destructibleWalls.Count , 0.15f)) {
                         counter = 0.0f;
                         if (CoreSystems.PlayerData.HasWallScanner) {
                             // The index wraps here rather than on removal, because walls can be

@@ -37,7 +37,7 @@ public class BreakableCrystal : Mechanic {
             stages[i].SetActiveRecursively(false); 
         }
         // With an HP of 3 and three stages, each stage lasts 1 hit.
-        hitsPerStage = HP / stages.Length;
+        hitsPerStage = (float)HP / stages.Length;
         string key = generateKey(CoreSystems.GameMaster.CurrentArea.SceneName);
         
         // A crystal broken earlier stays gone when the area reloads.

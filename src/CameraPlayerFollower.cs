@@ -205,6 +205,7 @@ public class CameraPlayerFollower : MonoBehaviour
             if (shakeParams.duration > 0)
             {
                 shakeDuration = shakeParams.duration;
+                shakeCounter = 0f;
                 shakeIntensity = shakeParams.intensity;
                 shakeSkipFrames = shakeParams.skipFrames;
                 shakeStyle = shakeParams.style;
@@ -267,10 +268,10 @@ public class CameraPlayerFollower : MonoBehaviour
         if (effectPrefab == null)
         {
             // Destroy is deferred to end of frame, so childCount does not shrink inside the loop
-            // and GetChild(0) keeps returning the same child.
+            // and GetChild(i) reaches every child.
             for (int i = 0; i < effectContainer.transform.childCount; i++)
             {
-                Destroy(effectContainer.transform.GetChild(0).gameObject);
+                Destroy(effectContainer.transform.GetChild(i).gameObject);
             }
             lastEffect = null;
 
@@ -283,7 +284,7 @@ public class CameraPlayerFollower : MonoBehaviour
 
             for (int i = 0; i < effectContainer.transform.childCount; i++)
             {
-                Destroy(effectContainer.transform.GetChild(0).gameObject);
+                Destroy(effectContainer.transform.GetChild(i).gameObject);
             }
 
             var item = (GameObject)Instantiate(effectPrefab);

@@ -27,7 +27,8 @@ public abstract class Destructive : MonoBehaviour {
     }
 
     /// <summary>
-    /// Breaks every wall near the blast whose requirement is None or matches this destructionType.
+    /// Breaks every intact wall near the blast whose requirement is None or matches this
+    /// destructionType.
     /// </summary>
     public void Explode () {
         if (this.collisionCache == null) {
@@ -35,7 +36,7 @@ public abstract class Destructive : MonoBehaviour {
         }
 
         foreach (DestructibleWall d in this.collisionCache.CurrentCloseDestructibles) {
-            if (d.RequiredDestruction == DestructionType.None || d.RequiredDestruction == this.destructionType) {
+            if (!d.destroyed && (d.RequiredDestruction == DestructionType.None || d.RequiredDestruction == this.destructionType)) {
                 d.Explode(false);
             }
         }

@@ -32,8 +32,8 @@ public class DestructiveCollisionCache : MonoBehaviour {
         } else if (this.parent.destructionMode == DestructionMode.onfunction) {
             DestructibleWall p = other.GetComponent<DestructibleWall>();
             if (p != null && p.destroyed == false) {
-                // Only intact walls are added; a wall destroyed while inside is never removed on
-                // exit, and Explode skips the destroyed flag check.
+                // Only intact walls are added; a wall destroyed while inside is removed on exit, and
+                // Explode skips it.
                 this.CurrentCloseDestructibles.Add(p);
             }
         }
@@ -42,7 +42,7 @@ public class DestructiveCollisionCache : MonoBehaviour {
     private void OnTriggerExit (Collider other) {
         if (this.parent.destructionMode == DestructionMode.onfunction) {
             DestructibleWall p = other.GetComponent<DestructibleWall>();
-            if (p != null && p.destroyed == false) {
+            if (p != null) {
                 this.CurrentCloseDestructibles.Remove(p);
             }
         }

@@ -76,7 +76,6 @@ public class FluidBody : Mechanic {
 
                 tile.transform.parent = pillar.transform;
                 tile.transform.localPosition = new Vector3(0.0f, (-1 * wy * CoreSystems.Constants.TILE_SIZE) - correction, 0.0f);
-                break;
             }
 				
             pillars.Add(pillar);
@@ -172,8 +171,9 @@ public class FluidBody : Mechanic {
 
 	public void OnTriggerEnter(Collider other) 
     {
-		// Column of the entering object, counted in tiles from the body's origin.
-		int xp = (int)((other.gameObject.transform.position.x -  this.gameObject.transform.position.x) / (CoreSystems.Constants.TILE_SIZE));
+		// Column of the entering object, counted in tiles from the body's origin and kept within
+		// the pillars.
+		int xp = Mathf.Clamp((int)((other.gameObject.transform.position.x -  this.gameObject.transform.position.x) / (CoreSystems.Constants.TILE_SIZE)), 0, pillars.Count - 1);
         other.SendMessage("OnEnterFluidBody",null, SendMessageOptions.DontRequireReceiver);
 
         Creature creature = other.GetComponent<Creature>();
@@ -212,7 +212,7 @@ public class FluidBody : Mechanic {
     
 	public void OnTriggerExit(Collider other) 
     {
-        int xp = (int)((other.gameObject.transform.position.x - this.gameObject.transform.position.x) / (CoreSystems.Constants.TILE_SIZE));
+        int xp = Mathf.Clamp((int)((other.gameObject.transform.position.x - this.gameObject.transform.position.x) / (CoreSystems.Constants.TILE_SIZE)), 0, pillars.Count - 1);
         other.SendMessage("OnExitFluidBody", null, SendMessageOptions.DontRequireReceiver);
 
         Creature creature = other.GetComponent<Creature>();

@@ -69,14 +69,14 @@ public class GameDataUtil : MonoBehaviour {
     private Dictionary<string, bool> flagStates;
 
     /// <summary>
-    /// Lazily derives the unlocks from the taken powerups on first access.
+    /// Lazily derives the unlocks from the taken powerups on first access after clearData.
     /// </summary>
     public PlayerData PlayerData                                
     {
         get {
-            if (playerData == null)
+            if (takenPowerups == null && CoreSystems.GameData != null)
             {
-                updatePlayerData();
+                initDictionariesIfNeeded();
             }
             return playerData;
         }
@@ -117,12 +117,12 @@ public class GameDataUtil : MonoBehaviour {
             foreach (Tile2 tile in CoreSystems.GameData.uncoveredMapTiles)
             {
                 string tileKey = tile.ToString();
-                // A duplicate tile is logged, but Add then throws on the same key.
+                // A duplicate tile is logged and kept once.
                 if (uncoveredTiles.ContainsKey(tileKey))
                 {
                     Debug.LogWarning("Duplicate tile detected in gamedata:" + tileKey);
                 }
-                uncoveredTiles.Add(tile.ToString(), tile);
+                uncoveredTiles[tileKey] = tile;
             }
         }
 
@@ -355,11 +355,12 @@ public class GameDataUtil : MonoBehaviour {
     }
 
     /// <summary>
-    /// Does not call initDictionariesIfNeeded, so takenPowerups must already be built. A powerup
-    /// key that is already taken makes Add throw, after GameData has already been appended to.
+    /// Builds the caches first if needed. A powerup key that is already taken makes Add throw,
+    /// after GameData has already been appended to.
     /// </summary>
     public void TakePowerup(PowerupConfiguration powerupConf)
     {
+        initDictionariesIfNeeded();
         CoreSystems.GameData.TakePowerup(powerupConf);
         takenPowerups.Add(powerupConf.Key, powerupConf);
         updatePlayerData();

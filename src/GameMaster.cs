@@ -418,6 +418,8 @@ public class GameMaster : MonoBehaviour
 	/// </summary>
 	public void displaySpecialDialog(Dialogue dialogPrefab)
 	{
+		if (specialDialog != null)
+			Destroy(specialDialog.gameObject);
 		specialDialog = (Dialogue) Instantiate(dialogPrefab);
 		CoreSystems.SoundManager.PlaySoundEffect(CoreSystems.AssetContainer.DialogStart, lastKnownPlayerPosition);
 		specialDialogTimer = 0;
@@ -585,10 +587,12 @@ public class GameMaster : MonoBehaviour
 	{
 		renderSpecificDialogue(specialDialog, false);
 		
-		// OnGUI can run several times per frame, and each pass adds deltaTime to the timer.
-		specialDialogTimer += Time.deltaTime;
+		// OnGUI can run several times per frame, so only the repaint pass adds deltaTime to the timer.
+		if (Event.current.type == EventType.Repaint)
+			specialDialogTimer += Time.deltaTime;
 		if (specialDialogTimer > specialDialog.specialTime)
 		{
+			Destroy(specialDialog.gameObject);
 			specialDialog = null;
 		}
 	}
@@ -736,7 +740,7 @@ public class GameMaster : MonoBehaviour
 					{
 						CoreSystems.MapManager.UpdateMapMarkerLocation(dialogue.markerLocation);
 					}
-					Destroy(dialogue);
+					Destroy(dialogue.gameObject);
 					dialogue = null;
 					
 					//sequence?
@@ -1360,9 +1364,9 @@ public class GameMaster : MonoBehaviour
 	public void RemoveFetchItemFromPlayer()
 	{
 		Creature player = playerObject.GetComponent<Creature>();
-		// Clearing the parent removes the child from the anchor, so index i skips every other
-		// child when there are several.
-		for (int i = 0; i < player.AnchorFetchItem.transform.childCount; i++)
+		// Clearing the parent removes the child from the anchor, so the loop runs from the last
+		// child.
+		for (int i = player.AnchorFetchItem.transform.childCount - 1; i >= 0; i--)
 		{
 			GameObject childObject = player.AnchorFetchItem.transform.GetChild(i).gameObject;
 			childObject.transform.parent = null;

@@ -72,6 +72,7 @@ public class Grenade : Destructive
 			accTime += Time.fixedDeltaTime;
 			if (accTime >= lifeTime)
 			{
+				accTime = 0;
 				destruct();
 			}
 		}

@@ -12,7 +12,7 @@ public class HammerBouncer : Mechanic {
     /// Expected to be +1 or -1; it sets the horizontal side of the launch.
     /// </summary>
     public int polarity;
-    public List<Creature> occupants;
+    public List<Creature> occupants = new List<Creature>();
     public BoxCollider buttonCollider;
 
     public GameObject ChildEffectPrefab;
@@ -54,7 +54,7 @@ public class HammerBouncer : Mechanic {
             CoreSystems.SoundManager.PlaySoundEffect(bounceSound, transform.position);
         }
 
-        // occupants is null until something first enters the trigger.
+        // occupants holds the creatures standing in the trigger.
         foreach (Creature c in occupants) {
             if (c != null) {
                 c.Motor.SetVelocity(direction);

@@ -174,7 +174,7 @@ public class HammerWeaponComponent : MonoBehaviour, IWeaponComponent
 				// Power grows by 100 per full charge stage, from 100 uncharged to 300 fully
 				// supercharged; that value times 100 times the hammer's multiplier gives the
 				// impulse.
-				float explsionPower = 100 + chargeLevel * 100 + superChargeLevel * 100;
+				float explsionPower = 100 + (int)lastSwingLevel * 100;
 
 				grenade.Knocked(gameObject, explsionPower * 100 * hammer.grenadeKnockbackMultiplyer);
 			}
@@ -188,7 +188,7 @@ public class HammerWeaponComponent : MonoBehaviour, IWeaponComponent
 					HammerImpact(other.transform.position);
 					
 					// Same 100..300 power as for grenades, but scaled by 140 instead of 100.
-					float explsionPower = 100 + chargeLevel * 100 + superChargeLevel * 100;
+					float explsionPower = 100 + (int)lastSwingLevel * 100;
 					spike.HitByHammer(damage, gameObject, explsionPower * 140 * hammer.ballKnockbackMultiplyer);
 					
 					HammerKnockBack(other.gameObject);
@@ -250,11 +250,11 @@ public class HammerWeaponComponent : MonoBehaviour, IWeaponComponent
 		GameObject impactObject = null;
 		AudioClip[] impactSound = null;
 
-        // Effect and sound use the live charge values; ReleaseAttack zeroes them, so hits after
-        // release play the uncharged effect and sound.
-        if(this.chargeLevel >= 1)
+        // Effect and sound follow the level of the swing, since ReleaseAttack zeroes the live
+        // charge values before the swing hits.
+        if(lastSwingLevel != HammerChargeLevel.normal)
         {
-            if(this.superChargeLevel >= 1)
+            if(lastSwingLevel == HammerChargeLevel.supercharged)
             {
                 impactObject = hammer.HammerHitSuperChargedEffect;
                 impactSound = hammer.HammerHitSuperChargedSfx;
@@ -463,7 +463,7 @@ public class HammerWeaponComponent : MonoBehaviour, IWeaponComponent
 					else
 					{
 						// throw a big fucking grenade
-						if (hammer.Projectile != null)
+						if (hammer.SuperProjectile != null)
 						{
 							if (hitWall)
 							{

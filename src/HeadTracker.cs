@@ -72,10 +72,10 @@ public class HeadTracker : MonoBehaviour
                 tempRot.z = travel;
               
           
-                    // The clamp works on raw euler values, so the limits must be in the same range
-                    // eulerAngles gives back.
+                    // eulerAngles gives 0..360 back, so the clamp works on the signed angle from
+                    // upright (-180..180), the range the limits are set in.
                     if (clampAngle)
-                        tempRot.z = Mathf.Clamp(travel, minAngle, maxAngle);
+                        tempRot.z = Mathf.Clamp(Mathf.DeltaAngle(0, travel), minAngle, maxAngle);
 
                 
                 transform.eulerAngles = tempRot;

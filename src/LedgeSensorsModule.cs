@@ -85,6 +85,10 @@ public class LedgeSensorsModule : MonoBehaviour
     
     void OnDrawGizmos ()
     {
+        // The sensors exist only once init has run.
+        if (forwardWall == null)
+            return;
+
         if (forwardHasWall)
             Gizmos.color = Color.red;
         else

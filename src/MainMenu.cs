@@ -168,9 +168,9 @@ public class MainMenu : UIComponent
 	
 	private void RenderMain()
 	{
-		// Restarts the title music only when nothing is playing or another track is playing, so
-		// the track is not restarted on every GUI pass.
-		if (!CoreSystems.SoundManager.IsPlayingMusic || CoreSystems.SoundManager.currentMusicTheme.key != MusicTrackKey.titlescreen.ToString()) {
+		// Restarts the title music only when nothing is playing or music outside the title theme is
+		// playing, so the track is not restarted on every GUI pass.
+		if (!CoreSystems.SoundManager.IsPlayingMusic || CoreSystems.SoundManager.currentMusicTheme == null || CoreSystems.SoundManager.currentMusicTheme.key != MusicTrackKey.titlescreen.ToString()) {
 			CoreSystems.SoundManager.PlayAreaMusic(MusicTrackKey.titlescreen);
 		}
 

@@ -72,6 +72,7 @@ public class Projectile : MonoBehaviour
 
     public ProjectileFluidEffect[] fluidEffects;
     private ProjectileFluidEffect currentFluidEffect = null;
+    private bool impacted = false;
     public bool useProjectileLayer = false;
     public bool setFactionToPlayer = false;
 
@@ -450,6 +451,14 @@ public class Projectile : MonoBehaviour
 
     private void impact(ProjectileFluidEffect fluidEffect, bool wasLifeTime)
     {
+        // Destroy is deferred to the end of the frame, so a later impact in the same frame is
+        // ignored.
+        if (impacted == true)
+        {
+            return;
+        }
+        impacted = true;
+
         bool isSilent = false;
 
         // Only a lifetime expiry can be silent; collisions always play their effects.

@@ -7,7 +7,7 @@ public class RandomAnimation : MonoBehaviour {
         Animation anim = GetComponent<Animation>();
         
         // Starting at a random point in the clip keeps copies of this object out of step.
-        anim[anim.clip.name].time = Random.Range(0, animation[anim.clip.name].length);
+        anim[anim.clip.name].time = Random.Range(0, anim[anim.clip.name].length);
 
 	}
 }

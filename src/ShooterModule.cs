@@ -195,7 +195,7 @@ public class ShooterModule : MonoBehaviour
         else
             Gizmos.color = Color.red;
 
-        if (!Application.isEditor && parent.HurtLock)
+        if (Application.isPlaying && parent.HurtLock)
             Gizmos.color = Color.blue;
 
 

@@ -219,9 +219,9 @@ public class SimpleProjectileLauncher : MonoBehaviour {
 			vvvv = new Vector3( Random.Range(direction.x,direction2.x), Random.Range(direction.y,direction2.y), 0 );
 		}
 		
-		if( aimAtPlayer ){
+		if( aimAtPlayer && CoreSystems.GameMaster.PlayerObject != null ){
 			
-			// Aiming overrides both the fixed and random direction.
+			// Aiming overrides both the fixed and random direction while there is a player.
 			vvvv = CoreSystems.GameMaster.PlayerObject.transform.position - transform.position;
 		}
 		
@@ -250,8 +250,6 @@ public class SimpleProjectileLauncher : MonoBehaviour {
 			if( theVelocity.x<0 ){
 				proj.xDir = -1;
 			}
-			
-			proj.parent = null;
 
 		}
 

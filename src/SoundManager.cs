@@ -137,7 +137,8 @@ public class SoundManager : MonoBehaviour {
 				return;
 			}
 		}
-		// Fade out current music!
+		// Fade out current music, and leave no theme to change tracks!
+		currentMusicTheme = null;
 		PlayAreaMusic((AudioClip)null);
 		return;
 	}
@@ -312,9 +313,12 @@ public class SoundManager : MonoBehaviour {
 	
 	/// <summary>
 	/// The area music resumes from its paused point and the dialog flag clears only after the fade
-	/// ends.
+	/// ends. A running fade is waited out first.
 	/// </summary>
 	private IEnumerator FadeDialogToArea(float fadeTime) {
+		while(isBusy) {
+			yield return new WaitForEndOfFrame();
+		}
 		if(!isBusy) {
 			isBusy = true;
 			
@@ -391,7 +395,7 @@ public class SoundManager : MonoBehaviour {
 	}
 	
 	public void PlaySoundEffect(AudioClip audioClip, Vector3 worldPosition) {
-		if(!isInHearingRange(worldPosition)) {
+		if(audioClip == null || !isInHearingRange(worldPosition)) {
 			return;
 		}
 		

@@ -45,6 +45,7 @@ public class SpikeBall : Destructive
     //used to determine other effects
     public bool isSuper;
     private bool disableSpawnOnDeath = false;
+    private bool destructed = false;
     public float knockPowerMultiplier = 1;
 
     //homing
@@ -263,7 +264,7 @@ public class SpikeBall : Destructive
 
                 if (alignWithDirection == true)
                 {
-                    transform.forward = seek;
+                    transform.forward = seek * (-1f);
                 }
 
                 //cooldown
@@ -290,6 +291,12 @@ public class SpikeBall : Destructive
 
     protected override void destruct()
     {
+        // Destroy is deferred to the end of the frame, so a later call in the same frame is ignored.
+        if (destructed == true)
+        {
+            return;
+        }
+        destructed = true;
 
         GameObject.Instantiate(deathEffectPrefab, transform.position + deathEffectOffset, Quaternion.identity);
 

@@ -120,11 +120,23 @@ public class SpriteFlasher : MonoBehaviour
 		{
 			// A zero duration skips the loop and sets endColor at once.
 			counter = (Time.realtimeSinceStartup - start);
-			sprite.color = Color.Lerp(startColor, endColor, counter/flashDuration);
+			if (sprite != null)
+				sprite.color = Color.Lerp(startColor, endColor, counter/flashDuration);
 			yield return new WaitForEndOfFrame();
 		}
 		
-		sprite.color = endColor;
+		if (sprite != null)
+			sprite.color = endColor;
+		isBusy = false;
+	}
+	
+	/// <summary>
+	/// Deactivation stops the flash, so it ends here at its end colour.
+	/// </summary>
+	void OnDisable()
+	{
+		if (isBusy && sprite != null)
+			sprite.color = endColor;
 		isBusy = false;
 	}
 }

@@ -18,6 +18,7 @@ namespace UnityEngine {
 
 		public static string dataPath { get; set; } = Directory.GetCurrentDirectory() + "/Data";
 		public static bool isEditor { get { return false; } }
+		public static bool isPlaying { get { return true; } }
 		public static int targetFrameRate { get; set; } = -1;
 	}
 

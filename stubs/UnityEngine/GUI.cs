@@ -7,6 +7,15 @@ namespace UnityEngine
 	{
 	}
 
+	// The one OnGUI pass a frame here is the repaint.
+	public enum EventType { Repaint }
+
+	public class Event
+	{
+		public static readonly Event current = new Event();
+		public EventType type { get { return EventType.Repaint; } }
+	}
+
 	public class GUISkin : Object
 	{
 		public GUIStyle box = new GUIStyle();

@@ -49,7 +49,10 @@ namespace UnityEngine {
 
 		void Changed(bool was) {
 			bool now = activeInHierarchy;
-			if (was && !now) Engine.StopCoroutinesIn(this);
+			if (was && !now) {
+				Engine.StopCoroutinesIn(this);
+				foreach (GameObject g in Tree()) foreach (Component c in g.components.ToArray()) if (c.awoken && !c.destroyed) Engine.Message(c, "OnDisable", null, false);
+			}
 			if (!was && now) Engine.Wake(this);
 		}
 

@@ -86,6 +86,9 @@ namespace UnityEngine
 			if (d < -180f) d += 360f;
 			return a + d * Clamp(t, 0f, 1f);
 		}
+
+		// The shortest turn from a to b in degrees, -180..180.
+		public static float DeltaAngle(float a, float b) { return LerpAngle(a, b, 1f) - a; }
 	}
 
 	// Seedable random numbers; Engine.Reset reseeds with 0 so runs repeat.

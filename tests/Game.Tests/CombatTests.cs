@@ -97,6 +97,16 @@ public class CombatTests : GameTest
 			UnityEngine.Object.Destroy(enemy.gameObject);
 			Engine.Frames(20);
 		}
+		Assert.Contains("hammer-hit-charged", Sounds());
+		Assert.Contains("hammer-hit-supercharged", Sounds());
+		// A full super charge with no super projectile swings on and knocks a grenade three times as hard as a plain swing.
+		hammer.SuperProjectile = null;
+		Input.SetButton("Fire1", true);
+		Engine.Frames(100);
+		Grenade grenade = Put<Grenade>(player.GetComponent<PlayerComponent>().GrenadePrefab.gameObject, 112, player.transform.position.y);
+		Input.SetButton("Fire1", false);
+		Engine.Frames(4);
+		Assert.True(grenade.rigidbody.velocity.magnitude > 25000, "knocked: " + grenade.rigidbody.velocity);
 		Assert.Empty(Engine.Errors);
 	}
 
@@ -209,6 +219,13 @@ public class CombatTests : GameTest
 		grenade = Live<Grenade>().Single();
 		Engine.Frames(2);
 		Assert.True(grenade.rigidbody.velocity.magnitude > 1000, "knocked: " + grenade.rigidbody.velocity);
+		// One kept on a hit explodes once a lifetime.
+		int explosions = Names().Count(n => n == "GrenadeExplosion(Clone)");
+		Grenade kept = Put<Grenade>(player.GetComponent<PlayerComponent>().GrenadePrefab.gameObject, 300, 100);
+		kept.dontDestructOnHit = true;
+		kept.lifeTime = 0.2f;
+		Engine.Frames(15);
+		Assert.Equal(explosions + 1, Names().Count(n => n == "GrenadeExplosion(Clone)"));
 		Assert.Empty(Engine.Errors);
 	}
 
@@ -282,6 +299,14 @@ public class CombatTests : GameTest
 		Assert.True(ball == null, "ball broken");
 		Assert.Equal(20 - 10, enemy.currentHp);
 		Assert.Equal(100, player.currentHp);
+		// Two blows in one frame break a ball once.
+		SpikeBall spent = Ball(300, 100, 1, false);
+		Engine.Frame();
+		int debris = Names().Count(n => n == "Debris(Clone)");
+		spent.reduceHp(20);
+		spent.reduceHp(20);
+		Engine.Frame();
+		Assert.Equal(debris + 2, Names().Count(n => n == "Debris(Clone)"));
 		Assert.Empty(Engine.Errors);
 	}
 

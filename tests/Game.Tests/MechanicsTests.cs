@@ -353,6 +353,15 @@ public class MechanicsTests : GameTest
 		Reload();
 		Assert.True(crystal == null);
 		Assert.True(forGrenades == null);
+
+		// Four HP over three stages: a stage still shows while HP is left.
+		GameObject g3 = Boot.Obj("Crystal", null, 300, 16);
+		g3.AddComponent<Animation>();
+		GameObject[] thirds = { Boot.Obj("Third 0", g3, 0, 0), Boot.Obj("Third 1", g3, 0, 0), Boot.Obj("Third 2", g3, 0, 0) };
+		BreakableCrystal uneven = Boot.Add<BreakableCrystal>(g3, c => { c.stages = thirds; c.HP = 4; c.hitSfx = Boot.Clip("hit"); });
+		Engine.Frame();
+		for (int i = 0; i < 3; i++) uneven.Impact(HammerChargeLevel.normal, Element.Regular);
+		Assert.Equal(new[] { false, true, false }, thirds.Select(s => s.activeSelf).ToArray());
 		Assert.Empty(Engine.Errors);
 	}
 }

@@ -256,9 +256,21 @@ public class PresentationTests : GameTest
 		sound.ReturnFromDialogMusic();
 		Engine.Frames(60);
 		Assert.True(sound.IsPlayingMusic && music.volume > 0.95f && !sound.isInDialogMode);
+		// A return while the fade into the dialog still runs waits for it.
+		sound.PlayDialogMusic(Boot.Clip("talk"));
+		Engine.Frames(2);
+		sound.ReturnFromDialogMusic();
+		Engine.Frames(60);
+		Assert.True(sound.IsPlayingMusic && music.volume > 0.95f && !sound.isInDialogMode);
 
+		// Away from the title menu (which asks for its theme), an unknown key fades out and stays silent.
+		UnityEngine.Object.Destroy(Live<MainMenu>().Single().gameObject);
+		Engine.Frame();
+		foreach (MusicTheme t in sound.MusicThemes) t.timePerTrack = 1;
 		sound.PlayAreaMusic(MusicTrackKey.silence);
 		Engine.Frames(55);
+		Assert.False(sound.IsPlayingMusic);
+		Engine.Frames(60);
 		Assert.False(sound.IsPlayingMusic);
 		Assert.Empty(Engine.Errors);
 	}

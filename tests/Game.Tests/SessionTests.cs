@@ -90,6 +90,9 @@ public class SessionTests : IDisposable
 			d.SetSavePoint("Area1", 2, 100, 80, 0, 50, 0, 2);
 			d.SetMapMarker(true, new Tile2(3, 1));
 			d.SetCarriedFetchItem(new PowerupConfiguration { Key = "k.battery", PowerupType = PowerupType.battery, FetchItemSpritePrefabName = "Battery" });
+			d.TakePowerup(new PowerupConfiguration { Key = "k.jump", PowerupType = PowerupType.double_jump });
+			d.uncoveredMapTiles.Add(new Tile2(2, 0));
+			d.uncoveredMapTiles.Add(new Tile2(2, 0));   // a tile saved twice
 		});
 		Assert.Equal("Area1", Master.CurrentArea.SceneName);
 		Assert.InRange(X, 439, 441);
@@ -102,6 +105,14 @@ public class SessionTests : IDisposable
 		Assert.Equal(new Vector2(512, 256), bounds.Size);
 		Assert.True(Master.ElapsedGameTime > 100);
 		Assert.Contains("(box HPIcon)", GUILayout.Drawn);
+		Assert.True(CoreSystems.PlayerData.HasDoubleJump);
+
+		// A new game on another slot drops the old unlocks at once, and takes a powerup before any lookup.
+		CoreSystems.startNewGame(SaveSlot.B, false, false, Character.CharA, CharacterSuit.Normal);
+		Assert.False(CoreSystems.PlayerData.HasDoubleJump);
+		CoreSystems.startNewGame(SaveSlot.C, false, false, Character.CharA, CharacterSuit.Normal);
+		CoreSystems.GameDataUtil.TakePowerup(new PowerupConfiguration { Key = "k.grenades", PowerupType = PowerupType.grenades });
+		Assert.True(CoreSystems.PlayerData.HasGrenades);
 		Assert.Empty(Engine.Errors);
 	}
 
@@ -114,8 +125,16 @@ public class SessionTests : IDisposable
 		settings.quickSpawnScene = "Area2";
 		settings.quickSpawnEntranceIndex = 1;
 		CoreSystems.startNewGame(SaveSlot.A, false, false, Character.CharA, CharacterSuit.Normal);
+		// While there is no player yet, a launcher that aims at it fires its own way.
+		Probe.Started.Clear();
+		Boot.Add<SimpleProjectileLauncher>(Boot.Obj("Aimer", null, 300, 60), l =>
+		{
+			l.prefabs = new[] { Engine.CreatePrefab("A").AddComponent<Probe>().gameObject }; l.direction = new Vector3(0, 1, 0); l.ignoreMaxDistance = true; l.aimAtPlayer = true;
+			l.reloadTimeSecondsMin = l.reloadTimeSecondsMax = l.firstDuration = 0.1f; l.useFixedFirstDuration = true;
+		});
 		Engine.Frames(45);
 		Assert.Null(Master.PlayerObject);
+		Assert.True(Probe.Started.Count > 1, "fired: " + Probe.Started.Count);
 		for (int i = 0; i < 100 && Master.CurrentArea == null; i++) Engine.Frame();
 		Assert.Equal("Area2", Master.CurrentArea.SceneName);
 		Assert.InRange(X, 47, 49);

@@ -175,6 +175,7 @@ public class WorldTests : GameTest
 		sensor.OnLostOccupant += c => log.Add("-" + c.creatureFaction);
 		Put<Creature>(Prefab(p => { }), 290, 22);
 		HeadTracker head = Boot.Add<HeadTracker>(Boot.Obj("Head", null, 200, 60), h => { h.radius = 40; h.trackSpeed = 0.2f; });
+		HeadTracker clamped = Boot.Add<HeadTracker>(Boot.Obj("Clamped", null, 170, 40), h => { h.radius = 40; h.trackSpeed = 0.2f; h.clampAngle = true; h.minAngle = -60; h.maxAngle = 60; });
 		Engine.Frames(5);
 		Assert.Null(interactive.occupant);
 		player.transform.position = new Vector3(310, 22, 0);
@@ -188,6 +189,7 @@ public class WorldTests : GameTest
 		Assert.Null(player.CurrentInteractive);
 		float z = head.transform.eulerAngles.z;
 		Assert.True(z > 120 && z < 180, "turned to the player below left: " + z);
+		Assert.Equal(300, clamped.transform.eulerAngles.z, 1);   // below right, held at its -60 limit
 		player.transform.position = new Vector3(96, 22, 0);
 		Engine.Frames(60);
 		Assert.True(head.transform.eulerAngles.z < z / 10, "eased back: " + head.transform.eulerAngles.z);
@@ -261,6 +263,7 @@ public class WorldTests : GameTest
 		FluidPillar[] pillars = water.GetComponentsInChildren<FluidPillar>();
 		Assert.Equal(5, pillars.Length);
 		Assert.Equal(5, Count("Top"));
+		Assert.Equal(15, Count("Deep"));   // every row below the top of each pillar
 		int hp = player.currentHp;
 		player.transform.position = new Vector3(280, 22, 0);
 		float low = 99;
@@ -273,7 +276,7 @@ public class WorldTests : GameTest
 		Engine.Frames(100);
 		Assert.Equal(hp - 5, player.currentHp);
 		Assert.Equal(pillars[2].startPosition.y, pillars[2].transform.position.y, 0);
-		player.transform.position = new Vector3(233, 22, 0);
+		player.transform.position = new Vector3(330, 22, 0);   // out past the last pillar
 		Engine.Frames(2);
 		Assert.Equal(PhysicalMediumType.Air, player.Motor.CurrentMedium);
 		Assert.Equal(1, Count("SplashUp"));
@@ -324,6 +327,11 @@ public class WorldTests : GameTest
 		Assert.True(player.transform.position.x > 110);
 		Assert.Equal(1, Count("Launch"));
 		Assert.False(hammerPad.buttonCollider.isTrigger);
+		GameObject emptyPad = Boot.Obj("Empty pad", null, 300, 150);
+		emptyPad.AddComponent<Animation>();
+		HammerBouncer empty = Boot.Add<HammerBouncer>(emptyPad, h => h.buttonCollider = Boot.Box(Boot.Obj("Plate", emptyPad, 0, -12), new Vector3(32, 8, 16), false));
+		Engine.Frame();
+		empty.Trigger(HammerChargeLevel.normal);   // struck before anything ever stood on it
 
 		GameObject radial = Boot.Obj("Radial", null, 300, 40);
 		Boot.Add<RadialBouncer>(radial, b => { b.Power = 200; b.GetComponent<SphereCollider>().radius = 12; });
