@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 10: hammer, grenades, projectiles, spike balls, creature damage and drops, with the player of a new
+// Hammer, grenades, projectiles, spike balls, creature damage and drops, with the player of a new
 // game standing in the host's Area1 at (96, 24) facing right, its hammer collider reaching x 102-118.
 public class CombatTests : GameTest
 {

@@ -6,7 +6,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
-// Base of the job tests: a fresh save folder, and a new game whose player stands in the host's Area1.
+// Base of the tests: a fresh save folder, and a new game whose player stands in the host's Area1.
 public abstract class GameTest : IDisposable
 {
 	protected readonly string folder = Path.Combine(Path.GetTempPath(), "game-" + Guid.NewGuid().ToString("N"));

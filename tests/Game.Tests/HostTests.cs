@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 4: the host's own boot objects and scenes, played from the title into the second area and back.
+// The host's own boot objects and scenes, played from the title into the second area and back.
 public class HostTests
 {
 	static string[] Buttons() { return GUILayout.Drawn.Where(s => s.StartsWith("[")).ToArray(); }

@@ -5,7 +5,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 7: the level mechanics in an Area1 built the way the host builds areas; Area.Start hands each
+// The level mechanics in an Area1 built the way the host builds areas; Area.Start hands each
 // configuration to its object. The player stands at (96, 24) facing right, its hammer reaching x 102-118.
 public class MechanicsTests : GameTest
 {

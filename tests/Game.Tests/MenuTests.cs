@@ -5,7 +5,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 5: title menu, options, save slots, settings, game over, win and credits, from Boot.Start.
+// Title menu, options, save slots, settings, game over, win and credits, from Boot.Start.
 public class MenuTests : IDisposable
 {
 	readonly string dir = Path.Combine(Path.GetTempPath(), "menu-" + Guid.NewGuid().ToString("N"));

@@ -5,7 +5,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 3: the player walks, jumps, is hurt and swings through the game's own Creature,
+// The player walks, jumps, is hurt and swings through the game's own Creature,
 // CharacterMotor, CharacterAnimator and PlayerComponent, standing on the floor of the host's Area1.
 public class MotorTests : GameTest
 {

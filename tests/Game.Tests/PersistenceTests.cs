@@ -4,7 +4,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Issue 2: save slots and game stats, through the game's own PersistenceManager and GameDataUtil.
+// Save slots and game stats, through the game's own PersistenceManager and GameDataUtil.
 public class PersistenceTests
 {
 	static string NewDataFolder()

@@ -5,7 +5,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 9: camera, fades, background, sound and music, sequences and small effects.
+// Camera, fades, background, sound and music, sequences and small effects.
 public class PresentationTests : GameTest
 {
 	// A new game, the player standing at Area1's first entrance.

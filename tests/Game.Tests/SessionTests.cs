@@ -5,7 +5,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 6: the game session, area moves, map, HUD, powerups, info boxes, dialogue and teleporter
+// The game session, area moves, map, HUD, powerups, info boxes, dialogue and teleporter
 // rooms, played through the host's boot objects and areas.
 public class SessionTests : IDisposable
 {

@@ -5,7 +5,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 8: enemies, spawners, platforms, fluids, bouncers and forces in the host's Area1 (floor top at
+// Enemies, spawners, platforms, fluids, bouncers and forces in the host's Area1 (floor top at
 // y 8, walls at x -8 and 504), with the player of a new game standing at (96, 22).
 public class WorldTests : GameTest
 {
