@@ -8,9 +8,6 @@ public class Bouncer : Mechanic {
 
     public float    Power = 0.0f;
 
-    /// <summary>
-    /// These are read only by the gizmo drawing below.
-    /// </summary>
     protected Vector3 lastNormal    = Vector3.zero;
     protected Vector3 lastDirection = Vector3.zero;
     protected Vector3 lastIncoming  = Vector3.zero;

@@ -140,8 +140,8 @@ public class CameraPlayerFollower : MonoBehaviour
 
         handleCameraShaking();
 
-            // Both ends carry the shake offset, so the lerp itself cancels it out; the offset
-            // comes through the transform the camera already has.
+            // Both ends carry the shake offset, so the result is the plain follow step plus the
+            // whole offset.
             var targetPosition = Vector3.Lerp(transform.position + currentOffset, playerObject.transform.position + currentOffset, followSpeed);
 
             transform.position = new Vector3(targetPosition.x, targetPosition.y, transform.position.z);
@@ -167,7 +167,7 @@ public class CameraPlayerFollower : MonoBehaviour
             }
             
             float percentComplete = shakeCounter / shakeDuration;
-            // SHRINK-style decay: at 25% done with intensity 4 the offset range is ±3; GROW
+            // GradualDecrease-style decay: at 25% done with intensity 4 the offset range is ±3; GROW
             // inverts this to ±1.
             float damper = (1f - percentComplete) * shakeIntensity;
 

@@ -27,8 +27,8 @@ public class DestructTilesBean {
     public DestructTilesBean (TileClearMode clearMode, Tile2 tilePosition, int width, int height) {
         // Area form: x runs right and y runs down from tilePosition, which is the top-left tile,
         // and the edges in the clear mode's directions are grown by one tile. For example, box
-        // over 2x1 from (5,5) adds (4,6), (4,5), (4,4), (5,6), (6,6), (6,5), (6,4) and (5,4)
-        // around (5,5) and (6,5).
+        // over 2x1 from (5,5) adds (4,6), (4,5), (4,4), (5,6), (5,4), (6,6), (6,4), (7,6), (7,5) and
+        // (7,4) around (5,5) and (6,5).
         tiles = new List<DestructedTileData>();
         bool triggerLeft = false;
         bool triggerRight = false;
@@ -94,8 +94,6 @@ public class DestructTilesBean {
                 triggerDown = true;
                 break;
         }
-        // The list can hold duplicates; with height 1 the corner rows add the same tiles as the up
-        // and down rows when both are set.
         for (int x = 0; x < width; x ++) {
             for (int y = 0; y < height; y ++) {
                 if (x == 0 && y == 0 && triggerBoxUp) {

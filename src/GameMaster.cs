@@ -55,6 +55,8 @@ public class GameMaster : MonoBehaviour
 	
 	public Creature PlayerAsCreature
 	{
+		// Lazily caches the player's Creature; returns null while no player has been spawned, so
+		// callers must check.
 		get 
 		{ 
 			if (playerObject == null)
@@ -89,8 +91,6 @@ public class GameMaster : MonoBehaviour
 	
 	public bool PickupLock
 	{
-		// Lazily caches the player's Creature; returns null while no player has been spawned, so
-		// callers must check.
 		get {return pickupLock;}
 		set {pickupLock = value;}
 	}
@@ -550,9 +550,9 @@ public class GameMaster : MonoBehaviour
 		// The box width leaves 100 px per side and is capped at 1024; for example, a 1920 px
 		// screen gives 1024 and an 800 px screen gives 600.
 		int boxWidth = Mathf.Min(Screen.width - 200, 1024);
-		// Both centring values use integer division, so odd sizes round down.
-		int boxHeight = 200;  //8
+		int boxHeight = 200;
 		
+		// Both centring values use integer division, so odd sizes round down.
 		float boxX = (Screen.width / 2 - boxWidth / 2);
 		float boxY = (Screen.height / 2 - boxHeight / 2);
 		
@@ -602,7 +602,7 @@ public class GameMaster : MonoBehaviour
 		DialogueBranch branch = d.getBranch(CoreSystems.GameData.getCharacter());
 		
 		int boxWidth = Mathf.Min(Screen.width - 200, 1024);
-		int boxHeight = 200;  //8
+		int boxHeight = 200;
 		
 		float boxX = (Screen.width / 2 - boxWidth / 2);
 		// Centred horizontally and placed a third of its height below the screen centre; for
@@ -968,10 +968,10 @@ public class GameMaster : MonoBehaviour
 		{
 			isPaused = false;
 			
-			//pause player
+			//unpause player
 			playerObject.GetComponent<Creature>().RemoveInvincibleExternal();
 			
-			//pause creatures
+			//unpause creatures
 			foreach (Creature thisCreature in activeCreatures)
 			{
 				thisCreature.Paused = false;

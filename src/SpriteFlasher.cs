@@ -116,9 +116,9 @@ public class SpriteFlasher : MonoBehaviour
 		
 		float start = Time.realtimeSinceStartup;
 		float counter = 0;
+		// A zero duration skips the loop and sets endColor at once.
 		while (counter < flashDuration)
 		{
-			// A zero duration skips the loop and sets endColor at once.
 			counter = (Time.realtimeSinceStartup - start);
 			if (sprite != null)
 				sprite.color = Color.Lerp(startColor, endColor, counter/flashDuration);

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 // Hammer, grenades, projectiles, spike balls, creature damage and drops, with the player of a new
-// game standing in the host's Area1 at (96, 24) facing right, its hammer collider reaching x 102-118.
+// game standing in the host's Area1 at (96, 22) facing right, its hammer collider reaching x 102-118.
 public class CombatTests : GameTest
 {
 	readonly Creature player;

@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 // The level mechanics in an Area1 built the way the host builds areas; Area.Start hands each
-// configuration to its object. The player stands at (96, 24) facing right, its hammer reaching x 102-118.
+// configuration to its object. The player stands at (96, 22) facing right, its hammer reaching x 102-118.
 public class MechanicsTests : GameTest
 {
 	Action<Area, GameObject> mechanics;   // adds the test's mechanics each time the area is built

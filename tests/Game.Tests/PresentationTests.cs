@@ -297,9 +297,6 @@ public class PresentationTests : GameTest
 		Assert.Empty(Engine.Errors);
 	}
 
-
-	// The sound effects played so far.
-
 	[Fact]
 	public void BackgroundLayerCamerasMoveByTheirSpeedWithTheMainCameraAndGoOnQuit()
 	{
