@@ -42,11 +42,10 @@ public static class Boot
 		MakeCoreSystems();
 		Engine.RegisterScene("MainMenuScene", MainMenuScene);
 		Engine.RegisterScene(MapScene, MapSceneBuild);
-		foreach (AreaDef a in Areas)
+		foreach (AreaDef area in Areas)
 		{
-			AreaDef area = a;
-			Engine.RegisterScene(a.Scene, () => AreaScene(area));
-			Engine.RegisterScene(a.Scene + "Background", () => BackgroundScene(area));
+			Engine.RegisterScene(area.Scene, () => AreaScene(area));
+			Engine.RegisterScene(area.Scene + "Background", () => BackgroundScene(area));
 		}
 		Application.LoadLevel("MainMenuScene");
 	}

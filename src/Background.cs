@@ -16,7 +16,6 @@ public class Background : MonoBehaviour {
         if (CoreSystems.isNull() == false && CoreSystems.MainCamera != null) {
             mainCameraPos = CoreSystems.MainCamera.transform.position;   
         }
-        int b=0;
         foreach (ParallaxLayer layer in ParallaxLayers) {
             Camera camera;
             if (cameraPrefabOptional == null) {
@@ -37,7 +36,6 @@ public class Background : MonoBehaviour {
             SetLayerRecursively(layer.LayerRoot, layer.Layer);
             
             layer.camera = camera;
-            b++;
         }
         
         CoreSystems.GameMaster.CurrentBackground = this;

@@ -224,9 +224,7 @@ public class CameraPlayerFollower : MonoBehaviour
         if (cameraWorldViewport == null || currentBounds == null)
             return;
 
-        var tempOffset = Vector3.zero;
-
-        if (transform.position.x < currentBounds.Anchor.x + new Vector3(worldWidth / 2f, 0, 0).x)
+        if (transform.position.x < currentBounds.Anchor.x + worldWidth / 2f)
         {
             transform.position = new Vector3(currentBounds.Anchor.x + worldWidth / 2f, transform.position.y, transform.position.z);
         }

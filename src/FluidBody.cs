@@ -193,7 +193,7 @@ public class FluidBody : Mechanic {
 			}
 
             if (topLeft.splashDownEffect != null) {
-                var trailEffectMainObject = Instantiate(topLeft.splashDownEffect, creature.transform.position + new Vector3(0.0f, -24.0f, -5.0f), Quaternion.identity) as GameObject;
+                Instantiate(topLeft.splashDownEffect, creature.transform.position + new Vector3(0.0f, -24.0f, -5.0f), Quaternion.identity);
             }
             if (topLeft.trailEffectDown != null) {
                 var trailEffectMainObject = Instantiate((topLeft.trailEffectDown)) as GameObject;
@@ -230,7 +230,7 @@ public class FluidBody : Mechanic {
             }
 
             if (topLeft.splashUpEffect != null) {
-                var trailEffectMainObject = Instantiate(topLeft.splashUpEffect, creature.transform.position + new Vector3(0.0f, -24.0f, -5.0f), Quaternion.identity) as GameObject;
+                Instantiate(topLeft.splashUpEffect, creature.transform.position + new Vector3(0.0f, -24.0f, -5.0f), Quaternion.identity);
             }
             if (topLeft.trailEffectUp != null) {
                 var trailEffectMainObject = Instantiate((topLeft.trailEffectUp)) as GameObject;

@@ -146,8 +146,7 @@ public class GameMaster : MonoBehaviour
 
 				CoreSystems.PlayerCamera.RefreshEffect(currentArea.AreaParticleEffectPrefab);
 
-				Creature c = playerObject.GetComponent<Creature>();
-				c.Motor.lockZ = true;
+				player.Motor.lockZ = true;
 				// nextEntrance is null when MoveToArea found no matching entrance index, and this
 				// line then throws.
 				player.transform.position = nextEntrance.position + new Vector3(0, 0, 0);
@@ -165,8 +164,7 @@ public class GameMaster : MonoBehaviour
 
 				if (nextSpawnSfx != null)
 				{
-					AudioClip theNextSpawnSfx = nextSpawnSfx;
-					CoreSystems.SoundManager.PlaySoundEffect(theNextSpawnSfx, player.transform.position);
+					CoreSystems.SoundManager.PlaySoundEffect(nextSpawnSfx, player.transform.position);
 					nextSpawnSfx = null;
 				}
 			}
@@ -1017,8 +1015,6 @@ public class GameMaster : MonoBehaviour
 		// Spawning clears this lock, which arms the game-over check in Update.
 		playerSpawnedLock = false;
 		CoreSystems.PlayerCamera = follower;
-		
-		Vector2 playerScreenPosition = cam.WorldToScreenPoint(playerCharacter.transform.position);
 		
 		//objects survive between levels
 		DontDestroyOnLoad(playerCharacter.gameObject);

@@ -42,7 +42,7 @@ public class IntroSequence : Sequence
                 // Each NPC has about a 2% chance per frame of spawning an electrify effect.
                 if (Random.Range(0, 100) < 2)
                 {
-                    GameObject electrify = (GameObject)Instantiate(electrifyEffectPrefab, npc.transform.position + new Vector3(0,0,-1), Quaternion.identity);
+                    Instantiate(electrifyEffectPrefab, npc.transform.position + new Vector3(0,0,-1), Quaternion.identity);
                 }
             }
             yield return new WaitForEndOfFrame();

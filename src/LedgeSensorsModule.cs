@@ -37,14 +37,12 @@ public class LedgeSensorsModule : MonoBehaviour
         tempForwardWall.transform.parent = gameObject.transform;
         tempForwardWall.name = "LedgeSensorsModule.wall sensor";
 
-        var tempController = controller;
-
-        if(tempController != null)
+        if(controller != null)
         {
              // The sensors sit on the local negative X side, so "forward" depends on how the
              // parent is flipped.
-             tempForwardFloor.transform.localPosition = new Vector3 (-1 * (tempController.radius + sensorsOffsetX), -1 * ((tempController.height * 0.75f)) + groundSensorOffsetY, 0);
-             tempForwardWall.transform.localPosition = new Vector3 (-1 * (tempController.radius + sensorsOffsetX), 0, 0);
+             tempForwardFloor.transform.localPosition = new Vector3 (-1 * (controller.radius + sensorsOffsetX), -1 * ((controller.height * 0.75f)) + groundSensorOffsetY, 0);
+             tempForwardWall.transform.localPosition = new Vector3 (-1 * (controller.radius + sensorsOffsetX), 0, 0);
         }else
         {
             Debug.LogWarning("Found no Character Controller for Sensors for object:" + gameObject.name);

@@ -132,8 +132,7 @@ public class MapManager : UIComponent {
 			}
 			GUILayout.FlexibleSpace();
 			// CompletionPercentage is a fraction, so 0.4567 shows as "45.67 %".
-			string s = string.Format("{0:0.00}",(CoreSystems.GameMaster.stats.CompletionPercentage*100))+" %";
-			GUILayout.Label("Total Completion: "+s, CoreSystems.GuiSkin.textField);			
+			GUILayout.Label("Total Completion: "+string.Format("{0:0.00}",(CoreSystems.GameMaster.stats.CompletionPercentage*100))+" %", CoreSystems.GuiSkin.textField);			
 			GUILayout.FlexibleSpace();
 			if(GUILayout.Button("RESUME", CoreSystems.GuiSkin.button)) {
 				Debug.Log("RESUME");

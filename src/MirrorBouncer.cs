@@ -30,7 +30,6 @@ public class MirrorBouncer : MonoBehaviour {
     /// Reflects direction across the mirror: the normal part is reversed, the tangential part kept.
     /// </summary>
     public Vector3 collide(Vector3 direction) {
-        float angle = Vector3.Angle(direction, normalPositive);
         Vector3 normalPart = Vector3.Project(direction, normalPositive);
         Vector3 orthoPart = Vector3.Project(direction, orthogonal);
         lastIncoming = direction;

@@ -21,7 +21,6 @@ public class PersistenceManager : MonoBehaviour {
 	/// </summary>
 	public static GameData LoadGameData(SaveSlot saveSlot) {
 		string path 		= DataFolder+"/saveslot_"+saveSlot.ToString().ToLower()+".xml";
-		string drive 		= System.IO.Path.GetPathRoot(path);
 		
 		try {
 			XmlSerializer serializer 	= new XmlSerializer(typeof(GameData));
@@ -35,8 +34,7 @@ public class PersistenceManager : MonoBehaviour {
 			using(XmlReader xmlReader = XmlReader.Create(reader.BaseStream, readerSettings)) {
 				obj 					= serializer.Deserialize(xmlReader);
 			}
-			GameData gameData 			= (GameData)obj;
-			return gameData;
+			return (GameData)obj;
 		} catch {
 			Debug.LogWarning("No save file for slot:"+saveSlot.ToString()+" generated blank save");
 			GameData gameData 			= new GameData();
@@ -65,7 +63,6 @@ public class PersistenceManager : MonoBehaviour {
 	/// </summary>
 	public static void SaveGameData(GameData theGameData, SaveSlot saveSlot) {
 		string path 	= DataFolder+"/saveslot_"+saveSlot.ToString().ToLower()+".xml";
-		string drive 	= System.IO.Path.GetPathRoot(path);
 		XmlSerializer serializer 	= new XmlSerializer(typeof(GameData));
 		Stream stream 				= new FileStream(path, FileMode.Create);
 		XmlWriter writer 			= new XmlTextWriter(stream, Encoding.Unicode );
@@ -79,7 +76,6 @@ public class PersistenceManager : MonoBehaviour {
 	/// </summary>
 	public static GameSettings LoadGameSettings() {
 		string path 		= DataFolder+"/settings.xml";
-		string drive 		= System.IO.Path.GetPathRoot(path);
 		
 		try {
 			XmlSerializer serializer 	= new XmlSerializer(typeof(GameSettings));
@@ -91,18 +87,15 @@ public class PersistenceManager : MonoBehaviour {
 			using(XmlReader xmlReader = XmlReader.Create(reader.BaseStream, readerSettings)) {
 				obj 					= serializer.Deserialize(xmlReader);
 			}
-			GameSettings gameSettings 	= (GameSettings)obj;
-			return gameSettings;
+			return (GameSettings)obj;
 		} catch {
 			Debug.LogWarning("No save file for GameSettings generated blank");
-			GameSettings gameSettings 	= new GameSettings();
-			return gameSettings;
+			return new GameSettings();
 		}		
 	}
 	
 	public static void SaveGameSettings(GameSettings settings) {
 		string path 	= DataFolder+"/settings.xml";
-		string drive 	= System.IO.Path.GetPathRoot(path);
 		
 		// Cleared before writing, so the flag reads clean even if writing throws.
 		settings.isDirty = false;

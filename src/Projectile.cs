@@ -237,7 +237,6 @@ public class Projectile : MonoBehaviour
         var os = other.gameObject.GetComponent<OccupationSensor>();
         var ls = other.gameObject.GetComponent<LedgeSensor>();
         var t = other.gameObject.GetComponent<Trigger>();
-        var bc = other.gameObject.GetComponent<BreakableCrystal>();
         var spikeball = other.gameObject.GetComponent<SpikeBall>();
         var grenade = other.gameObject.GetComponent<Grenade>();
         var dcc = other.gameObject.GetComponent<DestructiveCollisionCache>();
@@ -494,7 +493,7 @@ public class Projectile : MonoBehaviour
             //death effect
             foreach (var go in spawnOnDeath)
             {
-                var spawnThing = GameObject.Instantiate(go, this.transform.position, Quaternion.identity);
+                GameObject.Instantiate(go, this.transform.position, Quaternion.identity);
             }
 
             // A bouncy shot launches the player on impact, with separate strength for airborne and

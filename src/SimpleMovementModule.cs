@@ -156,8 +156,7 @@ public class SimpleMovementModule : MonoBehaviour, ITurnable {
             
             if (alwaysChasePlayer && CoreSystems.GameMaster.PlayerObject != null)
             {
-                var tempVector = (CoreSystems.GameMaster.PlayerObject.transform.position - transform.position).normalized;
-                var tempX = tempVector.x;
+                var tempX = (CoreSystems.GameMaster.PlayerObject.transform.position - transform.position).normalized.x;
 
                 if (tempX != 0)
                 {

@@ -323,7 +323,7 @@ public class SpikeBall : Destructive
         {
             foreach (var go in p.spawnOnDeath)
             {
-                var spawnThing = GameObject.Instantiate(go, transform.position, Quaternion.identity);
+                GameObject.Instantiate(go, transform.position, Quaternion.identity);
             }
         }
 

@@ -69,8 +69,6 @@ public class Tank : ShooterModule{
 	public override IEnumerator FireShot()
 	{	
 		
-		CharacterAnimator animator = GetComponent<CharacterAnimator>();
-		SimpleMovementModule movement = GetComponent<SimpleMovementModule>();
 		Creature creature = GetComponent<Creature>();
 
 		TurretBase.transform.localPosition = turretDefaultPosition;
