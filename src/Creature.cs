@@ -209,7 +209,7 @@ public class Creature : MonoBehaviour {
 				HammerWeaponComponent weapon = gameObject.AddComponent<HammerWeaponComponent>();
 				mainWeapon = weapon;
 				this.hammerCollider = hammerColl;
-				this.hammerCollider.owner = (HammerWeaponComponent)mainWeapon;
+				this.hammerCollider.owner = weapon;
 			}
 		}
 	}

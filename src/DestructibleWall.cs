@@ -330,7 +330,7 @@ public class DestructibleWall : Mechanic
         if (CornerType == BodyCorner.Root &&
             conf.topLeft != null && conf.topLeft.transform != null) {
             calculateSize(conf.topLeft.transform.position, conf.topRight.transform.position, conf.bottomRight.transform.position);
-            Gizmos.color = new Color(1, 0, 0, 1);
+            Gizmos.color = Color.red;
             Gizmos.DrawWireCube(this.gameObject.transform.position + this.calculateColliderCenter(), this.calculateColliderSize());
         }
     }

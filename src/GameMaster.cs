@@ -680,11 +680,11 @@ public class GameMaster : MonoBehaviour
 		}
 		if (text.Contains("%7"))
 		{
-			text = text.Replace("%7", CoreSystems.PlayableCharacters[(int)Character.CharA].name.ToString());
+			text = text.Replace("%7", CoreSystems.PlayableCharacters[(int)Character.CharA].name);
 		}
 		if (text.Contains("%8"))
 		{
-			text = text.Replace("%8", CoreSystems.PlayableCharacters[(int)Character.CharB].name.ToString());
+			text = text.Replace("%8", CoreSystems.PlayableCharacters[(int)Character.CharB].name);
 		}
 		if (text.Contains("%9"))
 		{

@@ -153,7 +153,7 @@ public class SpikeBall : Destructive
 
             // Example: damage 10, 3 sprites, portion 3: health 7 gives index 3-1-(2-1)=1, health 4
             // gives 2 after truncation.
-            int newSpriteIndex = sprites.Length - 1 - (int)((float)currentHp / onePortion - 1);
+            int newSpriteIndex = sprites.Length - 1 - (int)(currentHp / onePortion - 1);
             
             // Stages only advance; healing or rounding never restores an earlier sprite.
             if (newSpriteIndex > spriteIndex)

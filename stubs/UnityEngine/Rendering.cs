@@ -13,7 +13,7 @@ namespace UnityEngine
 		public float depth;
 		public Rect rect = new Rect(0, 0, 1, 1);
 
-		float HalfWidth { get { return orthographicSize * Screen.width / (float)Screen.height; } }
+		float HalfWidth { get { return orthographicSize * Screen.width / Screen.height; } }
 
 		// Screen pixels (origin bottom left) to world; z is the distance in front of the camera.
 		public Vector3 ScreenToWorldPoint(Vector3 p)
