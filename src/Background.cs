@@ -63,12 +63,12 @@ public class Background : MonoBehaviour {
             if (layer.camera != null) {
                 
                 Vector3 wspoint = CoreSystems.MainCamera.ScreenToWorldPoint(new Vector3(0,0,0));
-                Vector3 mainCameraPos = CoreSystems.MainCamera.transform.position - wspoint;
+                Vector3 cornerToCamera = CoreSystems.MainCamera.transform.position - wspoint;
                 
                 // With a speed of 1 the layer camera sits exactly at the main camera's position.
                 // Smaller speeds make the layer lag behind the view.
-                layer.camera.transform.position = new Vector3(origo.x * layer.speedX + mainCameraPos.x, 
-                                                                origo.y * layer.speedY + mainCameraPos.y, 
+                layer.camera.transform.position = new Vector3(origo.x * layer.speedX + cornerToCamera.x, 
+                                                                origo.y * layer.speedY + cornerToCamera.y, 
                                                                 origo.z);                                                                    
            }
         }	    

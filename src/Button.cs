@@ -85,12 +85,12 @@ public class Button : Mechanic {
     {
         if(creature.creatureFaction == Faction.PLAYER
             && state == false && CoreSystems.GameDataUtil.IsCarryingFetchItem() == true) {
-            PowerupConfiguration p = CoreSystems.GameDataUtil.CarriedFetchItem();
-            if(ButtonConfig.ButtonType == ButtonType.SlotBattery && p.PowerupType == PowerupType.battery) {
+            PowerupConfiguration carriedItem = CoreSystems.GameDataUtil.CarriedFetchItem();
+            if(ButtonConfig.ButtonType == ButtonType.SlotBattery && carriedItem.PowerupType == PowerupType.battery) {
                 GameObject.Instantiate(this.batteryActivationEffectPrefab, transform.position + new Vector3(0, 0, -5), Quaternion.identity);
                 triggerByFetchItem();
             } else if(
-                ButtonConfig.ButtonType == ButtonType.SlotPowerCrystal && p.PowerupType == PowerupType.powercrystal) {
+                ButtonConfig.ButtonType == ButtonType.SlotPowerCrystal && carriedItem.PowerupType == PowerupType.powercrystal) {
                 triggerByFetchItem();
             }
         }

@@ -378,8 +378,8 @@ public class CoreSystems : MonoBehaviour
         float rayLength = (start - end).magnitude;
 
         RaycastHit rayHit;
-        bool walksLeft = Physics.Raycast(start, (end - start).normalized, out rayHit, rayLength, (int)layerMask);
-        if (walksLeft)
+        bool hitSomething = Physics.Raycast(start, (end - start).normalized, out rayHit, rayLength, (int)layerMask);
+        if (hitSomething)
         {
             return true;
 

@@ -11,25 +11,25 @@ public class DamageArea : MonoBehaviour
 
 	private void OnTriggerEnter (Collider other)
     { 
-        var item = other.gameObject.GetComponent<Creature>();
+        var creature = other.gameObject.GetComponent<Creature>();
         
-        if (item != null)
+        if (creature != null)
         {
  
-            Debug.Log ("DamageArea hit " + item.gameObject.name);
-            item.OnDamageArea(this);
+            Debug.Log ("DamageArea hit " + creature.gameObject.name);
+            creature.OnDamageArea(this);
         }
 	}
     
 	
     private void OnTriggerStay (Collider other)
     { 
-        var item = other.gameObject.GetComponent<Creature>();
+        var creature = other.gameObject.GetComponent<Creature>();
         
-        if (item != null)
+        if (creature != null)
         {
-                Debug.Log ("DamageArea hit " + item.gameObject.name);
-            item.OnDamageArea(this);
+                Debug.Log ("DamageArea hit " + creature.gameObject.name);
+            creature.OnDamageArea(this);
         }
     }
 }

@@ -34,9 +34,9 @@ public class DestructTilesBean {
         bool triggerRight = false;
         bool triggerDown = false;
         bool triggerUp = false;
-        bool triggerBoxUp = false;
+        bool triggerBoxUpLeft = false;
         bool triggerBoxUpRight = false;
-        bool triggerBoxDown = false;
+        bool triggerBoxDownLeft = false;
         bool triggerBoxDownRight = false;
         switch (clearMode) {
             // Unknown modes act like singleTile and clear only the covered area.
@@ -48,9 +48,9 @@ public class DestructTilesBean {
                 triggerRight = true;
                 triggerDown = true;
                 triggerUp = true;
-                triggerBoxUp = true;
+                triggerBoxUpLeft = true;
                 triggerBoxUpRight = true;
-                triggerBoxDown = true;
+                triggerBoxDownLeft = true;
                 triggerBoxDownRight = true;
                 break;
             case TileClearMode.left:
@@ -68,7 +68,7 @@ public class DestructTilesBean {
             case TileClearMode.boxUpLeft:
                 triggerLeft = true;
                 triggerUp = true;
-                triggerBoxUp = true;
+                triggerBoxUpLeft = true;
                 break;
             case TileClearMode.boxUpRight:
                 triggerRight = true;
@@ -78,7 +78,7 @@ public class DestructTilesBean {
             case TileClearMode.boxDownLeft:
                 triggerLeft = true;
                 triggerDown = true;
-                triggerBoxDown = true;
+                triggerBoxDownLeft = true;
                 break;
             case TileClearMode.boxDownRight:
                 triggerRight = true;
@@ -96,13 +96,13 @@ public class DestructTilesBean {
         }
         for (int x = 0; x < width; x ++) {
             for (int y = 0; y < height; y ++) {
-                if (x == 0 && y == 0 && triggerBoxUp) {
+                if (x == 0 && y == 0 && triggerBoxUpLeft) {
                     tiles.Add(new DestructedTileData(tilePosition.getModified(x, -y).getModified(-1, 1)));
                 }
                 if (x == width - 1 && y == 0 && triggerBoxUpRight) {
                     tiles.Add(new DestructedTileData(tilePosition.getModified(x, -y).getModified(+1, 1)));
                 }
-                if (x == 0 && y == height - 1 && triggerBoxDown) {
+                if (x == 0 && y == height - 1 && triggerBoxDownLeft) {
                     tiles.Add(new DestructedTileData(tilePosition.getModified(x, -y).getModified(-1, -1)));
                 }
                 if (x == width - 1 && y == height - 1 && triggerBoxDownRight) {

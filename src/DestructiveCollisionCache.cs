@@ -21,29 +21,29 @@ public class DestructiveCollisionCache : MonoBehaviour {
         }
 
         if (this.parent.destructionMode == DestructionMode.oncollision) {
-            DestructibleWall p = other.GetComponent<DestructibleWall>();
-            if (p != null && p.destroyed == false) {
-                if (p.RequiredDestruction == DestructionType.None || p.RequiredDestruction == this.parent.destructionType) {
-                    p.Explode(false);
+            DestructibleWall wall = other.GetComponent<DestructibleWall>();
+            if (wall != null && wall.destroyed == false) {
+                if (wall.RequiredDestruction == DestructionType.None || wall.RequiredDestruction == this.parent.destructionType) {
+                    wall.Explode(false);
                     this.parent.SendMessage("OnSmallImpact", SendMessageOptions.DontRequireReceiver);
                     this.parent.SendMessage("OnDestroyDestructibleTile", SendMessageOptions.DontRequireReceiver);
                 }
             }
         } else if (this.parent.destructionMode == DestructionMode.onfunction) {
-            DestructibleWall p = other.GetComponent<DestructibleWall>();
-            if (p != null && p.destroyed == false) {
+            DestructibleWall wall = other.GetComponent<DestructibleWall>();
+            if (wall != null && wall.destroyed == false) {
                 // Only intact walls are added; a wall destroyed while inside is removed on exit, and
                 // Explode skips it.
-                this.CurrentCloseDestructibles.Add(p);
+                this.CurrentCloseDestructibles.Add(wall);
             }
         }
     }
 
     private void OnTriggerExit (Collider other) {
         if (this.parent.destructionMode == DestructionMode.onfunction) {
-            DestructibleWall p = other.GetComponent<DestructibleWall>();
-            if (p != null) {
-                this.CurrentCloseDestructibles.Remove(p);
+            DestructibleWall wall = other.GetComponent<DestructibleWall>();
+            if (wall != null) {
+                this.CurrentCloseDestructibles.Remove(wall);
             }
         }
     }

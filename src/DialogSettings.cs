@@ -10,10 +10,10 @@ public class DialogSettings : MonoBehaviour {
     /// </summary>
     public Texture2D GrabTexture(string name)
     {
-        foreach (Texture2D front in Textures)
+        foreach (Texture2D texture in Textures)
         {
-            if (front.name == name)
-                return front;
+            if (texture.name == name)
+                return texture;
         }
         Debug.LogWarning("Found no texture for name:" + name);
         return null;

@@ -99,7 +99,7 @@ public class Door : Mechanic {
        
         moveDoorInstant();
     }
-    public void KeyKeyChanged(string key, bool state) {
+    public void KeyChanged(string key, bool state) {
         if (key == DoorConf.Key) {
             this.setState(state);
         }

@@ -117,7 +117,7 @@ public class FluidBody : Mechanic {
 	}
 
     private void spawnEffectsTop() {
-        var spawnEffect = spawnRandomEffects(topLeft.randomSpawnEffectsTop, topLeft.probabilityTopPPT);
+        var spawnEffect = pickRandomEffect(topLeft.randomSpawnEffectsTop, topLeft.probabilityTopPPT);
         if (spawnEffect != null) {
             // Spawns within 300 units of the player horizontally, half a tile above the surface.
             var spawnPosition = new Vector3(Random.Range(CoreSystems.GameMaster.PlayerObject.transform.position.x - 300.0f, 
@@ -130,7 +130,7 @@ public class FluidBody : Mechanic {
     }
 
     private void spawnEffectsAllOver() {
-        var spawnEffect = spawnRandomEffects(topLeft.randomSpawnEffectsAllOver, topLeft.probabilityAllOverPPT);
+        var spawnEffect = pickRandomEffect(topLeft.randomSpawnEffectsAllOver, topLeft.probabilityAllOverPPT);
         if (spawnEffect != null) {
             var spawnPosition = new Vector3(Random.Range(CoreSystems.GameMaster.PlayerObject.transform.position.x - 300.0f, 
                                                             CoreSystems.GameMaster.PlayerObject.transform.position.x + 300.0f),
@@ -142,7 +142,7 @@ public class FluidBody : Mechanic {
     }
     
     private void spawnEffectsBottom() {
-        var spawnEffect = spawnRandomEffects(topLeft.randomSpawnEffectsBottom, topLeft.probabilityBottomPPT);
+        var spawnEffect = pickRandomEffect(topLeft.randomSpawnEffectsBottom, topLeft.probabilityBottomPPT);
         if (spawnEffect != null) {
             var spawnPosition = new Vector3(Random.Range(CoreSystems.GameMaster.PlayerObject.transform.position.x - 300.0f, 
                                                             CoreSystems.GameMaster.PlayerObject.transform.position.x + 300.0f),
@@ -158,7 +158,7 @@ public class FluidBody : Mechanic {
     /// Returns a random prefab with a chance of probabilityPPT out of 1000, otherwise null. A null
     /// or empty array never spawns anything.
     /// </summary>
-    private GameObject spawnRandomEffects(GameObject[] spawnEffects, float probabilityPPT) {
+    private GameObject pickRandomEffect(GameObject[] spawnEffects, float probabilityPPT) {
         if (spawnEffects != null) {
             if (spawnEffects.Length > 0) {
                 if (Random.Range(0, 1000) < probabilityPPT) {
@@ -173,7 +173,7 @@ public class FluidBody : Mechanic {
     {
 		// Column of the entering object, counted in tiles from the body's origin and kept within
 		// the pillars.
-		int xp = Mathf.Clamp((int)((other.gameObject.transform.position.x -  this.gameObject.transform.position.x) / (CoreSystems.Constants.TILE_SIZE)), 0, pillars.Count - 1);
+		int pillarIndex = Mathf.Clamp((int)((other.gameObject.transform.position.x -  this.gameObject.transform.position.x) / (CoreSystems.Constants.TILE_SIZE)), 0, pillars.Count - 1);
         other.SendMessage("OnEnterFluidBody",null, SendMessageOptions.DontRequireReceiver);
 
         Creature creature = other.GetComponent<Creature>();
@@ -187,7 +187,7 @@ public class FluidBody : Mechanic {
 			if(!rippleEffectBusy)
 			{
 	            rippleIntensity = topLeft.rippleIntensity;
-	            ripplePillarIndex = xp;
+	            ripplePillarIndex = pillarIndex;
 	            direction = 1.0f;
 	            StartCoroutine(rippleEffect());   
 			}
@@ -212,7 +212,7 @@ public class FluidBody : Mechanic {
     
 	public void OnTriggerExit(Collider other) 
     {
-        int xp = Mathf.Clamp((int)((other.gameObject.transform.position.x - this.gameObject.transform.position.x) / (CoreSystems.Constants.TILE_SIZE)), 0, pillars.Count - 1);
+        int pillarIndex = Mathf.Clamp((int)((other.gameObject.transform.position.x - this.gameObject.transform.position.x) / (CoreSystems.Constants.TILE_SIZE)), 0, pillars.Count - 1);
         other.SendMessage("OnExitFluidBody", null, SendMessageOptions.DontRequireReceiver);
 
         Creature creature = other.GetComponent<Creature>();
@@ -223,7 +223,7 @@ public class FluidBody : Mechanic {
 
             if (!rippleEffectBusy) { 
                 rippleIntensity = topLeft.rippleIntensity;
-                ripplePillarIndex = xp;
+                ripplePillarIndex = pillarIndex;
                 // Exiting pushes the surface the other way at half the strength of entering.
                 direction = -0.5f;
                 StartCoroutine(rippleEffect());

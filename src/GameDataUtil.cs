@@ -98,11 +98,11 @@ public class GameDataUtil : MonoBehaviour {
     /// </summary>
     private void initDictionariesIfNeeded()
     {
-        bool needToCalcutateStats = false;
+        bool needToCalculateStats = false;
         
         if (uncoveredTiles == null)
         {
-            needToCalcutateStats = true;
+            needToCalculateStats = true;
             uncoveredTiles = new Dictionary<string, Tile2>();
 
             if (CoreSystems.GameData == null)
@@ -130,7 +130,7 @@ public class GameDataUtil : MonoBehaviour {
 
         if (allValidTiles == null)
         {
-            needToCalcutateStats = true;
+            needToCalculateStats = true;
 
             allValidTiles = new Dictionary<string, Tile2>();
             foreach (Tile2 tile in CoreSystems.GlobalGameData.allValidMapTiles)
@@ -141,7 +141,7 @@ public class GameDataUtil : MonoBehaviour {
 
         if (allAreaConfigurations == null)
         {
-            needToCalcutateStats = true;
+            needToCalculateStats = true;
 
             allAreaConfigurations = new Dictionary<string, AreaConfiguration>();
             foreach (AreaConfiguration config in CoreSystems.GlobalGameData.areaConfigurations)
@@ -152,7 +152,7 @@ public class GameDataUtil : MonoBehaviour {
 
         if (takenPowerups == null)
         {
-            needToCalcutateStats = true;
+            needToCalculateStats = true;
 
             takenPowerups = new Dictionary<string, PowerupConfiguration>();
             foreach (PowerupConfiguration powerup in CoreSystems.GameData.takenPowerups)
@@ -167,7 +167,7 @@ public class GameDataUtil : MonoBehaviour {
 
         if (flagStates == null)
         {
-            needToCalcutateStats = true;
+            needToCalculateStats = true;
 
             flagStates = new Dictionary<string, bool>();
             foreach (string flag in CoreSystems.GameData.flags)
@@ -179,9 +179,9 @@ public class GameDataUtil : MonoBehaviour {
 
         
         
-        if(needToCalcutateStats)
+        if(needToCalculateStats)
         {
-            reCalcutalteStats();          
+            reCalculateStats();          
         }
     }
 
@@ -319,7 +319,7 @@ public class GameDataUtil : MonoBehaviour {
 
         CoreSystems.GameData.UncoverMapTile(theTile);
         uncoveredTiles.Add(key, theTile);
-        reCalcutalteStats();
+        reCalculateStats();
     }
 
     public AreaConfiguration GetAreaConfiguration(string sceneName)
@@ -364,13 +364,13 @@ public class GameDataUtil : MonoBehaviour {
         CoreSystems.GameData.TakePowerup(powerupConf);
         takenPowerups.Add(powerupConf.Key, powerupConf);
         updatePlayerData();
-        reCalcutalteStats();
+        reCalculateStats();
     }
 
     public void SaveGhost(string ghostKey)
     {
         CoreSystems.GameData.SaveGhost(ghostKey);
-        reCalcutalteStats();
+        reCalculateStats();
     }
 
 
@@ -406,7 +406,7 @@ public class GameDataUtil : MonoBehaviour {
 
     }
 
-    private void reCalcutalteStats()
+    private void reCalculateStats()
     {
         gameStats = calculateGameStats(CoreSystems.GameData);
     }

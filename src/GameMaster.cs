@@ -1083,7 +1083,7 @@ public class GameMaster : MonoBehaviour
 	{
 		foreach (DoorConfiguration doorConf in currentArea.Mechanics.Doors)
 		{
-			doorConf.Obj.KeyKeyChanged(key, state);
+			doorConf.Obj.KeyChanged(key, state);
 		}
 		
 		CoreSystems.GameDataUtil.setFlagState(key, state);

@@ -160,11 +160,11 @@ public class HammerWeaponComponent : MonoBehaviour, IWeaponComponent
 				button.Toggle(playerComponent.CurrentHammer.HammerElement);
 			}
 			
-			GenericHammerButton ghammerbutton = other.GetComponent<GenericHammerButton>();
-			if (ghammerbutton != null)
+			GenericHammerButton genericHammerButton = other.GetComponent<GenericHammerButton>();
+			if (genericHammerButton != null)
 			{
 				HammerImpact(other.transform.position);
-				ghammerbutton.trigger.Trigger((lastSwingLevel));
+				genericHammerButton.trigger.Trigger((lastSwingLevel));
 			}
 			
 			Grenade grenade = other.GetComponent<Grenade>();
@@ -174,9 +174,9 @@ public class HammerWeaponComponent : MonoBehaviour, IWeaponComponent
 				// Power grows by 100 per full charge stage, from 100 uncharged to 300 fully
 				// supercharged; that value times 100 times the hammer's multiplier gives the
 				// impulse.
-				float explsionPower = 100 + (int)lastSwingLevel * 100;
+				float knockPower = 100 + (int)lastSwingLevel * 100;
 
-				grenade.Knocked(gameObject, explsionPower * 100 * hammer.grenadeKnockbackMultiplyer);
+				grenade.Knocked(gameObject, knockPower * 100 * hammer.grenadeKnockbackMultiplyer);
 			}
 			
 			SpikeBall spike = other.GetComponent<SpikeBall>();
@@ -188,8 +188,8 @@ public class HammerWeaponComponent : MonoBehaviour, IWeaponComponent
 					HammerImpact(other.transform.position);
 					
 					// Same 100..300 power as for grenades, but scaled by 140 instead of 100.
-					float explsionPower = 100 + (int)lastSwingLevel * 100;
-					spike.HitByHammer(damage, gameObject, explsionPower * 140 * hammer.ballKnockbackMultiplyer);
+					float knockPower = 100 + (int)lastSwingLevel * 100;
+					spike.HitByHammer(damage, gameObject, knockPower * 140 * hammer.ballKnockbackMultiplyer);
 					
 					HammerKnockBack(other.gameObject);
 				}
@@ -362,8 +362,8 @@ public class HammerWeaponComponent : MonoBehaviour, IWeaponComponent
 					if (playerComponent.CurrentHammer.firesProjectileEverySwing)
 					{
 						Hammer hammer = playerComponent.CurrentHammer;
-						// hitWall here is computed but unused; the projectile always spawns.
-						bool hitWall = !CoreSystems.RaycastWalls(parent.transform.position, parent.AnchorProjectile.transform.position);
+						// canSpawnProjectile here is computed but unused; the projectile always spawns.
+						bool canSpawnProjectile = !CoreSystems.RaycastWalls(parent.transform.position, parent.AnchorProjectile.transform.position);
 						GameObject o = (GameObject)Instantiate(hammer.Projectile, parent.AnchorProjectile.transform.position, Quaternion.identity);
 						Projectile p = o.GetComponent<Projectile>();
 						p.SetDir(characterAnimator.xDir);				
@@ -416,8 +416,8 @@ public class HammerWeaponComponent : MonoBehaviour, IWeaponComponent
 				if (chargeLevel >= 1)
 				{
 					// player has successfully charged at least to level one before released.  She can throw a grenade / the ring.
-					bool hitWall = !CoreSystems.RaycastWalls(parent.transform.position, parent.AnchorProjectile.transform.position);
-					if (!hitWall && playerComponent.CurrentHammer.lookForDestructibleTiles)
+					bool canSpawnProjectile = !CoreSystems.RaycastWalls(parent.transform.position, parent.AnchorProjectile.transform.position);
+					if (!canSpawnProjectile && playerComponent.CurrentHammer.lookForDestructibleTiles)
 					{
 						// Radius 16 around the anchor; a nearby DestructibleWall also allows
 						// spawning the projectile.
@@ -427,7 +427,7 @@ public class HammerWeaponComponent : MonoBehaviour, IWeaponComponent
 							DestructibleWall wall = hitColliders[i].gameObject.GetComponent<DestructibleWall>();
 							if (wall != null)
 							{
-								hitWall = true;
+								canSpawnProjectile = true;
 								break;
 							}
 						}
@@ -443,7 +443,7 @@ public class HammerWeaponComponent : MonoBehaviour, IWeaponComponent
 					{
 						if (hammer.Projectile != null)
 						{
-							if (hitWall)
+							if (canSpawnProjectile)
 							{
 								GameObject o = (GameObject)Instantiate(hammer.Projectile, parent.AnchorProjectile.transform.position, Quaternion.identity);
 								Projectile p = o.GetComponent<Projectile>();
@@ -465,7 +465,7 @@ public class HammerWeaponComponent : MonoBehaviour, IWeaponComponent
 						// throw a big fucking grenade
 						if (hammer.SuperProjectile != null)
 						{
-							if (hitWall)
+							if (canSpawnProjectile)
 							{
 								GameObject o = (GameObject)Instantiate(hammer.SuperProjectile, parent.AnchorProjectile.transform.position, Quaternion.identity);
 								Projectile p = o.GetComponent<Projectile>();
@@ -484,7 +484,7 @@ public class HammerWeaponComponent : MonoBehaviour, IWeaponComponent
 						}
 					}
 
-					if (!hitWall)
+					if (!canSpawnProjectile)
 					{
 						if (impactObject != null)
 						{

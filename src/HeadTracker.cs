@@ -20,15 +20,15 @@ public class HeadTracker : MonoBehaviour
 	
     void Start ()
     {
-        var item = new GameObject();
-        item.name = "FollowRadiusSensor";
+        var sensorObject = new GameObject();
+        sensorObject.name = "FollowRadiusSensor";
         // Layer 2 keeps the sensor sphere out of raycasts, so it cannot block shots or ledge
         // checks.
-        item.layer = 2; // IgnoreRaycast
-        item.transform.parent = transform;
-        item.transform.localPosition = new Vector3(0, 0, 0);
-        FollowRadius = item.AddComponent<OccupationSensor>();
-        var collider = item.AddComponent<SphereCollider>();
+        sensorObject.layer = 2; // IgnoreRaycast
+        sensorObject.transform.parent = transform;
+        sensorObject.transform.localPosition = new Vector3(0, 0, 0);
+        FollowRadius = sensorObject.AddComponent<OccupationSensor>();
+        var collider = sensorObject.AddComponent<SphereCollider>();
         collider.isTrigger = true;
         collider.radius = radius;
         

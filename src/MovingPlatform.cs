@@ -40,12 +40,12 @@ public class MovingPlatform : MonoBehaviour, ITurnable {
         return this.gameObject.transform;
     }
 
-    public void SetCurrentDirection(Vector3 v) {
-        this.currentDirection = v;
+    public void SetCurrentDirection(Vector3 direction) {
+        this.currentDirection = direction;
     }
 
-    public void SetCurrentVelocity(float f) {
-        this.currentVelocity = f;
+    public void SetCurrentVelocity(float velocity) {
+        this.currentVelocity = velocity;
     }
 
     public void DestructOnTouch() {

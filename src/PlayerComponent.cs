@@ -3,7 +3,7 @@ using UnityEngine;
 public class PlayerComponent : MonoBehaviour {
 
 	// ATTRIBUTES
-	int currentHammer;
+	int currentHammerIndex;
 	public Hammer CurrentHammer;
 	public Grenade GrenadePrefab;
 	public Grenade SuperGrenadePrefab;
@@ -15,7 +15,7 @@ public class PlayerComponent : MonoBehaviour {
 	bool lockRight;
 	
 	// PUBLIC PROPERTIES
-	public int CurrentHammerIndex { get { return currentHammer; } }
+	public int CurrentHammerIndex { get { return currentHammerIndex; } }
 	
 	
 	// UNITY
@@ -60,7 +60,7 @@ public class PlayerComponent : MonoBehaviour {
 	public void SelectLowestHammer()
 	{
 		// Starts at -1 so the +1 step lands on index 0, the first unlocked hammer.
-		currentHammer = -1;
+		currentHammerIndex = -1;
 		SelectHammer(1);
 	}
 	
@@ -71,32 +71,32 @@ public class PlayerComponent : MonoBehaviour {
 			return;
 		}
 		
-		currentHammer += direction;
-		if (currentHammer < 0)
+		currentHammerIndex += direction;
+		if (currentHammerIndex < 0)
 		{
-			currentHammer = CoreSystems.PlayerData.HammerInventory.Length-1;
+			currentHammerIndex = CoreSystems.PlayerData.HammerInventory.Length-1;
 		}
-		if (currentHammer > CoreSystems.PlayerData.HammerInventory.Length - 1)
+		if (currentHammerIndex > CoreSystems.PlayerData.HammerInventory.Length - 1)
 		{
-			currentHammer = 0;
+			currentHammerIndex = 0;
 		}
 		
-		CurrentHammer = CoreSystems.PlayerData.HammerInventory[currentHammer].Hammer;
+		CurrentHammer = CoreSystems.PlayerData.HammerInventory[currentHammerIndex].Hammer;
 		
 		// Skips locked entries in the chosen direction with wraparound; loops forever if no entry
 		// is unlocked.
-		while (!CoreSystems.PlayerData.HammerInventory[currentHammer].IsUnlocked)
+		while (!CoreSystems.PlayerData.HammerInventory[currentHammerIndex].IsUnlocked)
 		{
-			currentHammer += direction;
-			if (currentHammer < 0)
+			currentHammerIndex += direction;
+			if (currentHammerIndex < 0)
 			{
-				currentHammer = CoreSystems.PlayerData.HammerInventory.Length-1;
+				currentHammerIndex = CoreSystems.PlayerData.HammerInventory.Length-1;
 			}
-			if (currentHammer > CoreSystems.PlayerData.HammerInventory.Length - 1)
+			if (currentHammerIndex > CoreSystems.PlayerData.HammerInventory.Length - 1)
 			{
-				currentHammer = 0;
+				currentHammerIndex = 0;
 			}		
-			CurrentHammer = CoreSystems.PlayerData.HammerInventory[currentHammer].Hammer;
+			CurrentHammer = CoreSystems.PlayerData.HammerInventory[currentHammerIndex].Hammer;
 		}
 		
 		// Lets HammerWeaponComponent rebuild the hammer sprite.

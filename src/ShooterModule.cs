@@ -89,21 +89,21 @@ public class ShooterModule : MonoBehaviour
                         {
                         
                         
-                            var item = hit.collider.gameObject.GetComponent<Creature>();
-                            if (item == null)
+                            var hitCreature = hit.collider.gameObject.GetComponent<Creature>();
+                            if (hitCreature == null)
                             {
                                 // Colliders on child parts pass the hit to their owning creature
                                 // through CollisionDelegator.
-                                var collision = hit.collider.gameObject.GetComponent<CollisionDelegator>();
-                                if (collision != null && collision.parent != null)
+                                var delegator = hit.collider.gameObject.GetComponent<CollisionDelegator>();
+                                if (delegator != null && delegator.parent != null)
                                 {
-                                    item = collision.parent.GetComponent<Creature>();
+                                    hitCreature = delegator.parent.GetComponent<Creature>();
                                 }
                             }
 
-                            if (item != null && item.creatureFaction == Faction.PLAYER)
+                            if (hitCreature != null && hitCreature.creatureFaction == Faction.PLAYER)
                             {
-                                target = item;
+                                target = hitCreature;
                                 if (!isBusy && !parent.HurtLock && !overrideReloadTime)
                                 {
                                     StartCoroutine ("FireShot");
@@ -168,9 +168,9 @@ public class ShooterModule : MonoBehaviour
         if (bulletSpawn != null)
             spawn = bulletSpawn.transform.position;
         
-        var item = (GameObject)Instantiate (projectilePrefab, spawn, Quaternion.identity);
+        var projectileObject = (GameObject)Instantiate (projectilePrefab, spawn, Quaternion.identity);
         
-        var projectile = item.GetComponent<Projectile>();
+        var projectile = projectileObject.GetComponent<Projectile>();
         
         if (projectile != null)
         {

@@ -131,11 +131,11 @@ public class SimpleMovementModule : MonoBehaviour, ITurnable {
             if (jumpRandomly)
             {
 
-                var jumpFrequency = Random.Range (1, 1000);
+                var jumpRoll = Random.Range (1, 1000);
 
                 // Range(1,1000) gives 1–999, so the default 30 jumps about 29 times in 999 frames;
                 // the input is cleared on all other frames.
-                if (jumpFrequency < jumpFrequencyPartPerThousand)
+                if (jumpRoll < jumpFrequencyPartPerThousand)
             {
 
                   if (motor.IsGrounded() && animationsPlayOnJump != null && animationsPlayOnJump.Length > 0)
@@ -156,14 +156,14 @@ public class SimpleMovementModule : MonoBehaviour, ITurnable {
             
             if (alwaysChasePlayer && CoreSystems.GameMaster.PlayerObject != null)
             {
-                var tempX = (CoreSystems.GameMaster.PlayerObject.transform.position - transform.position).normalized.x;
+                var directionToPlayerX = (CoreSystems.GameMaster.PlayerObject.transform.position - transform.position).normalized.x;
 
-                if (tempX != 0)
+                if (directionToPlayerX != 0)
                 {
-                    tempX = tempX > 0 ? 1 : -1;
-                    if (currentDirection.x != tempX)
+                    directionToPlayerX = directionToPlayerX > 0 ? 1 : -1;
+                    if (currentDirection.x != directionToPlayerX)
                     {
-                        currentDirection.x = tempX;
+                        currentDirection.x = directionToPlayerX;
                     }
                 }
             }

@@ -212,29 +212,29 @@ public class SimpleProjectileLauncher : MonoBehaviour {
 			}
 		}
 		
-		Vector3 vvvv = direction;
+		Vector3 launchDirection = direction;
 		
 		if( useRandomDirection ){
 			
-			vvvv = new Vector3( Random.Range(direction.x,direction2.x), Random.Range(direction.y,direction2.y), 0 );
+			launchDirection = new Vector3( Random.Range(direction.x,direction2.x), Random.Range(direction.y,direction2.y), 0 );
 		}
 		
 		if( aimAtPlayer && CoreSystems.GameMaster.PlayerObject != null ){
 			
 			// Aiming overrides both the fixed and random direction while there is a player.
-			vvvv = CoreSystems.GameMaster.PlayerObject.transform.position - transform.position;
+			launchDirection = CoreSystems.GameMaster.PlayerObject.transform.position - transform.position;
 		}
 		
 		// A zero direction gives a zero velocity rather than an error, because normalized of a
 		// zero vector is zero.
-		Vector3 theVelocity = vvvv.normalized * projectileVelocity;
+		Vector3 theVelocity = launchDirection.normalized * projectileVelocity;
 		
 		Vector3 attackPosition = transform.position;
 		attackPosition.z = CoreSystems.GameplayDepth;
 				
-		GameObject btm = (GameObject) Instantiate( prefabs[ Random.Range(0, prefabs.Length) ], attackPosition, Quaternion.identity );
+		GameObject projectileObject = (GameObject) Instantiate( prefabs[ Random.Range(0, prefabs.Length) ], attackPosition, Quaternion.identity );
 		
-		Projectile proj = btm.GetComponent<Projectile>();
+		Projectile proj = projectileObject.GetComponent<Projectile>();
 		
 		if( proj != null ){
 			
@@ -255,7 +255,7 @@ public class SimpleProjectileLauncher : MonoBehaviour {
 
 		if( keepTrackOfCount ){
 			
-			currentProjectiles.Add( btm );
+			currentProjectiles.Add( projectileObject );
 		}
 	}
 	

@@ -359,16 +359,16 @@ public class SpikeBall : Destructive
             //takes as much damage as it has
             var hpSpent = currentHp;
 
-            var thurt = Mathf.Min(creature.currentHp, hpSpent);
+            var damageToCreature = Mathf.Min(creature.currentHp, hpSpent);
 
-            var damageToDeal = creature.breaksSpikeBall == true ? hpSpent : thurt;
+            var damageTaken = creature.breaksSpikeBall == true ? hpSpent : damageToCreature;
 
             if (takesNoDamageOnHitCreature == false)
             {
-                reduceHp(damageToDeal);
+                reduceHp(damageTaken);
             }
 
-            creature.wasHurt(this.transform.position, thurt, DamageType.Normal);
+            creature.wasHurt(this.transform.position, damageToCreature, DamageType.Normal);
         }
     }
 

@@ -88,7 +88,7 @@ public class Tank : ShooterModule{
 			
 		}
 		// The HP snapshot lets any hit during the raised window lower the turret early.
-		int currentHp = creature.currentHp;
+		int hpWhenRaised = creature.currentHp;
 		creature.takesNoDamage = false;
 		yield return new WaitForSeconds( waitBeforeFirstShot );
 		
@@ -107,7 +107,7 @@ public class Tank : ShooterModule{
 		float turretUpCounter = 0;
 		
 		// Ends after TurretUpTime seconds or on the first change in HP, whichever comes first.
-		while( turretUpCounter < TurretUpTime && currentHp == creature.currentHp ){
+		while( turretUpCounter < TurretUpTime && hpWhenRaised == creature.currentHp ){
 			
 			turretUpCounter += Time.deltaTime;
 			
