@@ -102,13 +102,13 @@ namespace UnityEngine {
 		}
 
 		// Behaviours on live, active objects (a snapshot).
-		static List<Behaviour> Behaviours(bool started) {
+		static List<Behaviour> Behaviours(bool startedOnly) {
 			List<Behaviour> r = new List<Behaviour>();
 			foreach (GameObject g in objects.ToArray()) {
 				if (!g.IsLive || !g.activeInHierarchy) continue;
 				foreach (Component c in g.components) {
 					Behaviour b = c as Behaviour;
-					if (b != null && (!started || b.started)) r.Add(b);
+					if (b != null && (!startedOnly || b.started)) r.Add(b);
 				}
 			}
 			return r;

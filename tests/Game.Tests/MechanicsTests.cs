@@ -355,10 +355,10 @@ public class MechanicsTests : GameTest
 		Assert.True(forGrenades == null);
 
 		// Four HP over three stages: a stage still shows while HP is left.
-		GameObject g3 = Boot.Obj("Crystal", null, 300, 16);
-		g3.AddComponent<Animation>();
-		GameObject[] thirds = { Boot.Obj("Third 0", g3, 0, 0), Boot.Obj("Third 1", g3, 0, 0), Boot.Obj("Third 2", g3, 0, 0) };
-		BreakableCrystal uneven = Boot.Add<BreakableCrystal>(g3, c => { c.stages = thirds; c.HP = 4; c.hitSfx = Boot.Clip("hit"); });
+		GameObject threeStageCrystal = Boot.Obj("Crystal", null, 300, 16);
+		threeStageCrystal.AddComponent<Animation>();
+		GameObject[] thirds = { Boot.Obj("Third 0", threeStageCrystal, 0, 0), Boot.Obj("Third 1", threeStageCrystal, 0, 0), Boot.Obj("Third 2", threeStageCrystal, 0, 0) };
+		BreakableCrystal uneven = Boot.Add<BreakableCrystal>(threeStageCrystal, c => { c.stages = thirds; c.HP = 4; c.hitSfx = Boot.Clip("hit"); });
 		Engine.Frame();
 		for (int i = 0; i < 3; i++) uneven.Impact(HammerChargeLevel.normal, Element.Regular);
 		Assert.Equal(new[] { false, true, false }, thirds.Select(s => s.activeSelf).ToArray());

@@ -31,7 +31,7 @@ public class SessionTests : IDisposable
 	// in its area with pickups unlocked. Boots first unless the test already did.
 	void Play(Action<GameData> save = null, bool speedRun = false, Character character = Character.CharA)
 	{
-		if (CoreSystems.isNull()) Boot3();
+		if (CoreSystems.isNull()) BootToTitle();
 		if (save == null)
 			CoreSystems.startNewGame(SaveSlot.A, false, speedRun, character, CharacterSuit.Normal);
 		else
@@ -46,7 +46,7 @@ public class SessionTests : IDisposable
 		for (int i = 0; i < 300 && (Master.PlayerObject == null || Master.MoveLock || Master.PickupLock || !Player.Motor.IsGrounded()); i++) Engine.Frame();
 	}
 
-	void Boot3()
+	void BootToTitle()
 	{
 		Boot.Start(folder);
 		Engine.Frames(3);
@@ -82,7 +82,7 @@ public class SessionTests : IDisposable
 	[Fact]
 	public void SavedSessionRestoresPlayerAndArea()
 	{
-		Boot3();
+		BootToTitle();
 		AddPrefab("Battery");
 		Play(d =>
 		{
@@ -119,7 +119,7 @@ public class SessionTests : IDisposable
 	[Fact]
 	public void QuickSpawnWinsAfterASecondAndPickupsLockOnArrival()
 	{
-		Boot3();
+		BootToTitle();
 		GlobalGameSetings settings = CoreSystems.GlobalGameSetings;
 		settings.loadQuickspawnLocationOnStartup = true;
 		settings.quickSpawnScene = "Area2";
@@ -171,7 +171,7 @@ public class SessionTests : IDisposable
 	[Fact]
 	public void MapUncoversTilesPausesAndShowsMarkersByFlag()
 	{
-		Boot3();
+		BootToTitle();
 		CoreSystems.GlobalGameData.allValidMapTiles.RemoveAll(t => t.x == 2);   // map column 2 is outside the world
 		Play();
 		tk2dRuntime.TileMap.Layer fog = CoreSystems.MapManager.GetComponent<tk2dTileMap>().Layers[0];
@@ -215,7 +215,7 @@ public class SessionTests : IDisposable
 	[Fact]
 	public void HudShowsWeaponsStonesHammersTimeAndWarnsAtLowHp()
 	{
-		Boot3();
+		BootToTitle();
 		PlayerData unlocks = CoreSystems.GameDataUtil.PlayerData;
 		Hammer first = unlocks.HammerInventory[0].Hammer;
 		Hammer fire = Engine.CreatePrefab("Fire Hammer").AddComponent<Hammer>();
